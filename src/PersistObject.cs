@@ -1,0 +1,25 @@
+using UnityEngine;
+
+/// <summary>
+/// Keeps its GameObject alive across scene loads.
+/// </summary>
+public class PersistObject : MonoBehaviour
+{
+
+	void Awake()
+	{
+		DontDestroyOnLoad(gameObject);
+	}
+
+	// Use this for initialization
+	void Start()
+	{
+		DontDestroyOnLoad(gameObject);
+	}
+	
+	// Update is called once per frame
+	void Update()
+	{
+	
+	}
+}
