@@ -2,6 +2,7 @@ using UnityEngine;
 using Engine;
 
 using Holoville.HOTween;
+using Holoville.HOTween.Plugins.Core;
 
 public class LevelUI : MonoBehaviour {
 	public tk2dTextMesh LevelDisplay;
@@ -25,7 +26,7 @@ public class LevelUI : MonoBehaviour {
 	
 	private Tweener existingExpGrow = null;
 	
-	public void StartAnimation(double newExp, float delay) {
+	public void StartAnimation(double newExp, float delay = 0f) {
 		// Equal experience means no animation and the bars stay hidden.
 		if(newExp == Exp) {
 			return;

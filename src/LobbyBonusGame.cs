@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Engine;
+using Machine = Engine.Machine;
 using Holoville.HOTween;
 
 public class LobbyBonusGame : MonoBehaviour

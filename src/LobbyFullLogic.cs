@@ -991,6 +991,7 @@ public class LobbyFullLogic : MonoBehaviour
                     {
                         StatsManager.Instance.LogEvent("FacebookAuthSuccess", new Dictionary<string, object>(), false);
                         FacebookButton.gameObject.SetActive(false);
+                        StartCoroutine(this.TryGrantFacebookBonus());
                     }
                     else
                     {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Engine;
+using Config = Engine.Config;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;
 using UnityEngine;

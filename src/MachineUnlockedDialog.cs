@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Engine;
+using Machine = Engine.Machine;
 
 /// <summary>
 /// Dialog shown when the lobby wheel awards a machine. It offers Play for a new machine and Back

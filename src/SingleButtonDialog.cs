@@ -35,7 +35,7 @@ public class SingleButtonDialog : MonoBehaviour
         }
     }
 
-    public void Show(bool visible)
+    public void Show(bool visible = true)
     {
         if(BlackoutBG != null)
         {

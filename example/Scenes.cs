@@ -1,0 +1,200 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// Builds each scene the game loads as its saved scene would hold it: the root behaviours with
+/// their serialized fields filled, in the engine's fashion, with fresh objects named after the
+/// field and placed under their owner. Art is a blank placeholder.
+/// </summary>
+public static class Scenes
+{
+    const int MaxDepth = 6;
+    const int ArrayLength = 3;
+
+    static readonly Dictionary<string, Type[]> Roots = new Dictionary<string, Type[]>
+    {
+        { "PreLobby", new[] { typeof(PreLobbyLogic) } },
+        { "LobbyLoader", new[] { typeof(LobbyLoaderLogic) } },
+        { "LobbyFull", new[] { typeof(LobbyFullLogic) } },
+        { "Lobby1", new[] { typeof(LobbyLogic) } },
+        { "Slot", new[] { typeof(UILogic), typeof(SlotLoader) } },
+        { "CardTest", new[] { typeof(CardTest) } },
+        { "TestHelpPanel", new[] { typeof(TestHelpPanel) } },
+    };
+
+    // Fields the game's code fills itself.
+    static readonly string[] CodeSet = { "Lobby", "SaleDialogInstance" };
+
+    // Prefabs not named "...Prefab": fields the code only copies with Instantiate.
+    static readonly string[] Prefabs = { "VFX", "flashVFX", "SaleDialog" };
+
+    // Assets: referenced by scene objects, never part of the scene.
+    static readonly Type[] Assets = { typeof(tk2dSpriteCollectionData), typeof(tk2dFontData) };
+
+    // Objects the code shows when needed (besides dialogs), hidden in the saved scene.
+    static readonly string[] Hidden = { "ModalBG", "BlackoutBG", "BigWin", "GiftInbox", "ModNotif", "BonusGame",
+        "BonusReadyArrow", "BoardWinDisplay", "LargeNotifDisplay", "PrizeResultDisplay", "SaleSticker" };
+
+    // Components whose code takes the button on their own object.
+    static readonly Type[] OnButton = { typeof(PurchaseButton), typeof(LobbyFullCard), typeof(Assets.CafeFramework.MoreGamesButton) };
+
+    // Objects that carry a behaviour besides the field's type.
+    static readonly Dictionary<string, Type> Extra = new Dictionary<string, Type>
+    {
+        { "UILogic.MoreGamesButton", typeof(Assets.CafeFramework.MoreGamesButton) },
+        { "UILogic.TransitionDialog", typeof(TempleGatesFreespinTransition) },
+        { "UILogic.FreeSpinSummaryDialog", typeof(tk2dTextMesh) },
+    };
+
+    // Buttons whose click is joined in the editor to a method of the root behaviour.
+    static readonly Dictionary<Type, string[]> Buttons = new Dictionary<Type, string[]>
+    {
+        { typeof(UILogic), new[] { "SpinButton:UISpin", "BetAddButton:UIAddBet", "BetSubtractButton:UISubBet",
+            "MenuButton:UIMenu", "QuestsButton:UIQuests", "TransitionConfirmButton:UITransitionConfirm" } },
+    };
+
+    static Dictionary<string, UnityEngine.Object> assets;
+
+    /// <summary>Starts the game at the given scene (the host's and tests' entry point).</summary>
+    public static void StartGame(string scene = "PreLobby")
+    {
+        EngineHost.SceneBuilder = Build;
+        Application.LoadLevel(scene);
+        EngineHost.Step(0f);
+    }
+
+    public static bool Build(string name)
+    {
+        Type[] types;
+        if (!Roots.TryGetValue(name, out types)) return false;
+        Create(name, types);
+        return true;
+    }
+
+    /// <summary>A scene root holding the behaviours, their fields filled; awoken once complete.</summary>
+    public static GameObject Create(string name, params Type[] behaviours)
+    {
+        assets = new Dictionary<string, UnityEngine.Object>();
+        GameObject root = new GameObject(name);
+        root.SetActive(false);
+        foreach (Type type in behaviours) Fill(root.AddComponent(type), root, new List<object>());
+        foreach (Component c in root.GetComponents<Component>())
+        {
+            string[] joins;
+            if (!Buttons.TryGetValue(c.GetType(), out joins)) continue;
+            foreach (string[] join in joins.Select(j => j.Split(':')))
+            {
+                Transform t = root.transform.Cast<Transform>().FirstOrDefault(x => x.name == join[0]);
+                GameObject go = t != null ? t.gameObject : Child(join[0], root, false);
+                tk2dUIItem item = go.GetComponent<tk2dUIItem>() ?? (tk2dUIItem)Make(typeof(tk2dUIItem), go, new List<object>());
+                item.OnClick += (Action)Delegate.CreateDelegate(typeof(Action), c, join[1]);
+            }
+        }
+        root.SetActive(true);
+        return root;
+    }
+
+    static void Fill(object owner, GameObject go, List<object> path)
+    {
+        path = new List<object>(path) { owner };
+        foreach (FieldInfo f in owner.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+        {
+            if (f.IsInitOnly || f.IsNotSerialized || f.GetValue(owner) != null || CodeSet.Contains(f.Name)) continue;
+            Type t = f.FieldType;
+            if (t == typeof(string))
+                f.SetValue(owner, "");
+            else if (t.IsArray && t.GetArrayRank() == 1 && Serialized(t.GetElementType()))
+            {
+                Array a = Array.CreateInstance(t.GetElementType(), ArrayLength);
+                for (int i = 0; i < a.Length; i++) a.SetValue(Value(t.GetElementType(), f.Name + i, owner, go, path), i);
+                f.SetValue(owner, a);
+            }
+            else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+                f.SetValue(owner, Activator.CreateInstance(t));
+            else if (Serialized(t))
+                f.SetValue(owner, Value(t, f.Name, owner, go, path));
+        }
+    }
+
+    static bool Serialized(Type t)
+    {
+        return typeof(UnityEngine.Object).IsAssignableFrom(t)
+            || t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(Type.EmptyTypes) != null;
+    }
+
+    static object Value(Type t, string name, object owner, GameObject go, List<object> path)
+    {
+        object up = path.LastOrDefault(t.IsInstanceOfType);
+        if (up != null) return up;
+        if (path.Count > MaxDepth || t.IsAbstract) return null;
+        if (!typeof(UnityEngine.Object).IsAssignableFrom(t))
+        {
+            // A group of scene objects; the ones under its Holder show and hide with it.
+            object plain = Activator.CreateInstance(t);
+            FieldInfo holder = t.GetField("Holder");
+            if (holder != null && holder.FieldType == typeof(GameObject))
+            {
+                go = Child("Holder", go, true);
+                holder.SetValue(plain, go);
+            }
+            Fill(plain, go, path);
+            return plain;
+        }
+        if (t == typeof(AudioClip)) return new AudioClip(name, 0f);
+        if (Assets.Contains(t))
+        {
+            string key = t.Name + name;
+            if (!assets.ContainsKey(key)) assets[key] = Make(t, Detached(name), path);
+            return assets[key];
+        }
+        if (t != typeof(GameObject) && t != typeof(Transform) && !typeof(Component).IsAssignableFrom(t))
+            return t.GetConstructor(Type.EmptyTypes) == null ? null : Activator.CreateInstance(t);
+
+        bool prefab = name.EndsWith("Prefab") || Prefabs.Contains(name);
+        GameObject obj = prefab ? Detached(name) : Child(name, go, !(owner is TestHelpPanel) && (Hidden.Contains(name)
+            || name.EndsWith("Dialog") || t.Name.EndsWith("Dialog")));
+        Type extra;
+        if (Extra.TryGetValue(owner.GetType().Name + "." + name, out extra)) Make(extra, obj, path);
+        if (t == typeof(GameObject))
+        {
+            // Effects: particles that remove themselves when done.
+            if (prefab) Make(typeof(FXExpirationBehaviour), obj, path);
+            if (prefab) Child("Particles", obj, false).AddComponent<ParticleSystem>();
+            return obj;
+        }
+        return t == typeof(Transform) ? obj.transform : Make(t, obj, path);
+    }
+
+    static Component Make(Type t, GameObject obj, List<object> path)
+    {
+        if (t == typeof(tk2dUIItem) || OnButton.Contains(t))
+        {
+            // A button: its art on itself and its label as its first child.
+            if (obj.GetComponent<tk2dUIItem>() == null) obj.AddComponent<tk2dUIItem>();
+            if (obj.GetComponent<tk2dSprite>() == null) Fill(obj.AddComponent<tk2dSprite>(), obj, path);
+            if (obj.transform.childCount == 0) Child("Label", obj, false).AddComponent<tk2dTextMesh>();
+        }
+        Component c = obj.GetComponent(t) ?? obj.AddComponent(t);
+        Fill(c, obj, path);
+        return c;
+    }
+
+    static GameObject Child(string name, GameObject parent, bool hidden)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.parent = parent.transform;
+        go.SetActive(!hidden);
+        return go;
+    }
+
+    static GameObject Detached(string name)
+    {
+        GameObject go = new GameObject(name);
+        EngineHost.MarkPrefab(go);
+        return go;
+    }
+}

@@ -1,0 +1,8 @@
+namespace Engine.Config
+{
+    public class WheelReward
+    {
+        public WheelRewardType RewardType;
+        public int Weight;
+    }
+}

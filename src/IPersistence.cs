@@ -1,0 +1,8 @@
+using System;
+using Engine;
+
+public interface IPersistence
+{
+    void SaveUser(User user, Action onComplete);
+    void LoadUser(Action<User> onComplete);
+}

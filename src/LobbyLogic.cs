@@ -1,0 +1,21 @@
+using UnityEngine;
+
+/// <summary>
+/// The plain lobby scene ("Lobby1"): shows the background the lobby loader got. Also holds the
+/// lobby card sprites the pre-lobby loads.
+/// </summary>
+public class LobbyLogic : MonoBehaviour
+{
+    public static GameObject LobbyBG { get; set; }
+    public static tk2dSpriteCollectionData LobbyCardData { get; set; }
+
+    void Start()
+    {
+        if (LobbyBG != null)
+        {
+            GameObject bg = (GameObject)Instantiate(LobbyBG);
+            bg.transform.parent = transform;
+            bg.SetActive(true);
+        }
+    }
+}

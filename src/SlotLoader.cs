@@ -1,0 +1,135 @@
+using System;
+using System.IO;
+using System.Linq;
+using Assets.Scripts.Model;
+using Engine;
+using UnityEngine;
+
+/// <summary>
+/// Starts the Slot scene: loads the machine named by LoadTarget, builds its reels, view, game
+/// logic and state machine, and joins UILogic's events to them.
+/// </summary>
+public class SlotLoader : MonoBehaviour
+{
+    public static string LatestMachine;
+
+    public SymbolView SymbolViewPrefab;
+
+    UILogic UI;
+    LoadTarget Target;
+    SlotView View;
+    SlotGameLogic GameLogic;
+    SlotsStateMachine StateMachine;
+    Action<Achievement> QuestComplete;
+    event Action<string> OnRewardLink;
+
+    void Start()
+    {
+        UI = GetComponent<UILogic>();
+        Target = FindObjectOfType<LoadTarget>();
+        LatestMachine = Target.MachineName;
+        var asset = Resources.Load("Machines/" + LatestMachine + "/" + LatestMachine + "Config") as TextAsset;
+        var config = new SlotConfig(new MemoryStream(asset.bytes));
+        var user = UserManager.Instance.User;
+        var bundle = user.LastBundleConfig == null ? null : user.LastBundleConfig.GetBundle(config.Name, UserManager.Instance.GetExperiment("Bundles"));
+
+        SymbolViewPool.Instance.FlushAvailable();
+        var machine = new SlotMachine(config);
+        View = new GameObject("SlotView").AddComponent<SlotView>();
+        View.Init(UI, machine, SymbolViewPrefab);
+        GameLogic = new SlotGameLogic(UI, machine, View, bundle, Target.Rarity);
+        StateMachine = new SlotsStateMachine(View, GameLogic, machine);
+        View.UpdateStickySymbols(user.BuffManager.GetValidActiveBuffs(config.Name, config.BetResource).OfType<StickySymbolBuff>().ToList(), false, true);
+
+        UI.UIAdjustmentsAllowed = true;
+        UI.ActivateUI();
+        UI.HideFreeSpinCount();
+        UI.UpdateCredits(user.Credits, true);
+        UI.UpdateWin(0);
+        UI.ToggleDoubleOrNothing(false);
+        UI.WatchToEarnButton.gameObject.SetActive(AdManager.Instance.HasFullScreenAdReady);
+        UI.HelpDialog.BuildDialog(config, null);
+        if (GameLogic.HasMachineLevels)
+        {
+            UI.EnableMachineLevelUI(Target.Rarity);
+            UI.UpdateMachineExp(GameLogic.MachineXP, true);
+        }
+        UI.UpdateExp(user.Exp, true);
+
+        UI.OnUISpin += View.RaiseSpin;
+        UI.OnUIAddBet += () => ChangeBet(1);
+        UI.OnUISubBet += () => ChangeBet(-1);
+        UI.OnUIMenuClicked += OpenMenu;
+        UI.OnDoubleOrNothing += GameLogic.RaiseDoubleOrNothing;
+        UI.OnGotoLobby += GotoLobby;
+        UI.OnJumpToMachine += JumpToMachine;
+        UI.OnRewardRedeemed += ShowRedeemedCredits;
+        UI.HelpDialog.OnClose += () => UI.Modal = ModalMode.Off;
+        View.OnCannotAffordSpin += UI.DisplayOutOfCreditsDialog;
+        // UILogic keeps these two handlers private.
+        QuestComplete = (Action<Achievement>)Delegate.CreateDelegate(typeof(Action<Achievement>), UI, "Instance_QuestComplete");
+        UserManager.Instance.QuestComplete += QuestComplete;
+        OnRewardLink += (Action<string>)Delegate.CreateDelegate(typeof(Action<string>), UI, "Instance_OnRewardLink");
+
+        StateMachine.TransitionTo(new IdleGameState());
+    }
+
+    void OnDestroy()
+    {
+        UserManager.Instance.QuestComplete -= QuestComplete;
+    }
+
+    /// <summary>
+    /// The device hands the app a link it was opened with; "<LINK_SCHEME>://reward/<id>" redeems
+    /// that reward.
+    /// </summary>
+    public void OnOpenURL(string url)
+    {
+        string prefix = PlatformConstants.LINK_SCHEME + "://reward/";
+        if (url.StartsWith(prefix) && OnRewardLink != null)
+        {
+            OnRewardLink(url.Substring(prefix.Length));
+        }
+    }
+
+    void ChangeBet(int step)
+    {
+        if (StateMachine.CurrentState is IdleGameState && !View.Spinning)
+        {
+            GameLogic.ChangeBet(step);
+        }
+    }
+
+    void OpenMenu()
+    {
+        UI.Modal = ModalMode.Dialog;
+        UI.MenuDialog.gameObject.SetActive(true);
+    }
+
+    void ShowRedeemedCredits(string message)
+    {
+        if (message != null)
+        {
+            UI.Modal = ModalMode.Dialog;
+            UI.RedeemedCreditsDialog.Show(message);
+        }
+    }
+
+    void GotoLobby(object sender, EventArgs e)
+    {
+        UserManager.Instance.Save();
+        Application.LoadLevel("LobbyLoader");
+    }
+
+    void JumpToMachine(string machineId, string loadType, bool simulateSpin)
+    {
+        var user = UserManager.Instance.User;
+        var bundle = user.LastBundleConfig.GetBundle(machineId, UserManager.Instance.GetExperiment("Bundles"));
+        Target.MachineName = machineId;
+        Target.LoadType = loadType;
+        Target.Rarity = bundle.Lobby;
+        Target.IsHighRoller = user.LastBundleConfig.HighRollerConfigs != null && user.LastBundleConfig.HighRollerConfigs.Exists(c => c.Id == machineId);
+        UserManager.Instance.Save();
+        Application.LoadLevel("Slot");
+    }
+}

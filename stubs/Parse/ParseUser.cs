@@ -1,0 +1,10 @@
+// Stands in for the Parse SDK's ParseUser: a user object of the in-memory store and the logged-in user.
+namespace Parse
+{
+    public class ParseUser : ParseObject
+    {
+        internal ParseUser() : base("_User") { }
+
+        public static ParseUser CurrentUser { get; internal set; }
+    }
+}

@@ -1,0 +1,5 @@
+// Stands in for 2D Toolkit's tk2dSpriteDefinition: one sprite of a collection, known by name.
+public class tk2dSpriteDefinition
+{
+    public string name;
+}
