@@ -37,7 +37,7 @@ public static class Scenes
 
     // Objects the code shows when needed (besides dialogs), hidden in the saved scene.
     static readonly string[] Hidden = { "ModalBG", "BlackoutBG", "BigWin", "GiftInbox", "ModNotif", "BonusGame",
-        "BonusReadyArrow", "BoardWinDisplay", "LargeNotifDisplay", "PrizeResultDisplay", "SaleSticker" };
+        "BonusReadyArrow", "BoardWinDisplay", "LargeNotifDisplay", "PrizeResultDisplay", "SaleSticker", "RateAppFlow" };
 
     // Components whose code takes the button on their own object.
     static readonly Type[] OnButton = { typeof(PurchaseButton), typeof(LobbyFullCard), typeof(Assets.CafeFramework.MoreGamesButton) };
@@ -64,6 +64,8 @@ public static class Scenes
     {
         EngineHost.SceneBuilder = Build;
         Application.LoadLevel(scene);
+        // The frame that loads the scene, then its first frame (Start).
+        EngineHost.Step(0f);
         EngineHost.Step(0f);
     }
 
@@ -81,7 +83,7 @@ public static class Scenes
         assets = new Dictionary<string, UnityEngine.Object>();
         GameObject root = new GameObject(name);
         root.SetActive(false);
-        foreach (Type type in behaviours) Fill(root.AddComponent(type), root, new List<object>());
+        foreach (Type type in behaviours) Make(type, root, new List<object>());
         foreach (Component c in root.GetComponents<Component>())
         {
             string[] joins;
@@ -90,7 +92,7 @@ public static class Scenes
             {
                 Transform t = root.transform.Cast<Transform>().FirstOrDefault(x => x.name == join[0]);
                 GameObject go = t != null ? t.gameObject : Child(join[0], root, false);
-                tk2dUIItem item = go.GetComponent<tk2dUIItem>() ?? (tk2dUIItem)Make(typeof(tk2dUIItem), go, new List<object>());
+                tk2dUIItem item = (tk2dUIItem)Make(typeof(tk2dUIItem), go, new List<object>());
                 item.OnClick += (Action)Delegate.CreateDelegate(typeof(Action), c, join[1]);
             }
         }
@@ -103,7 +105,7 @@ public static class Scenes
         path = new List<object>(path) { owner };
         foreach (FieldInfo f in owner.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
         {
-            if (f.IsInitOnly || f.IsNotSerialized || f.GetValue(owner) != null || CodeSet.Contains(f.Name)) continue;
+            if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || f.GetValue(owner) != null || CodeSet.Contains(f.Name)) continue;
             Type t = f.FieldType;
             if (t == typeof(string))
                 f.SetValue(owner, "");

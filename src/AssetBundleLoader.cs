@@ -39,12 +39,7 @@ public class AssetBundleLoader
         }
     }
 
-    public static bool IsCached(string bundleName, int version)
-    {
-        return File.Exists(GetCachePath(bundleName, version));
-    }
-
-    private static string GetCachePath(string bundleName, int version)
+    public static string GetCachePath(string bundleName, int version)
     {
         return Path.Combine(Application.persistentDataPath, "Bundles", bundleName + "_" + version + ".unity3d");
     }

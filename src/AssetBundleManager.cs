@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using Engine;
 using UnityEngine;
 
@@ -61,7 +62,7 @@ public class AssetBundleManager
     {
         foreach (BundleDescription bundle in UserManager.Instance.User.LastBundleConfig.Bundles)
         {
-            if (bundle.LoadType == "Remote" && !AssetBundleLoader.IsCached(bundle.Name + "Machine", bundle.Version) && !Pending.Contains(bundle))
+            if (bundle.LoadType == "Remote" && !File.Exists(AssetBundleLoader.GetCachePath(bundle.Name + "Machine", bundle.Version)) && !Pending.Contains(bundle))
             {
                 Pending.Enqueue(bundle);
             }

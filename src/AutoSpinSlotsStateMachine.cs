@@ -51,7 +51,6 @@ public class AutoSpinSlotsStateMachine : SlotsStateMachine
         {
             base.TransitionTo(null);
             GameLogic.UI.HideFreeSpinCount();
-            UserManager.Instance.CheckForCompletedAchievements();
             Parent.TransitionTo(state);
             return;
         }

@@ -26,7 +26,6 @@ public class GameStateMachine
 
     public void TransitionTo(GameState state)
     {
-        UnityEngine.Debug.Log("Game state " + CurrentState.GetType().Name + " -> " + state.GetType().Name);
         CurrentState = state;
     }
 }

@@ -14,7 +14,6 @@ public class PreLobbyLogic : MonoBehaviour
 
     void Start()
     {
-        GameStateMachine.Instance.TransitionTo(new InitLoadingGameState());
         UserManager.Instance.Load(OnUserLoaded);
     }
 
@@ -22,6 +21,8 @@ public class PreLobbyLogic : MonoBehaviour
     {
         User user = UserManager.Instance.User;
         user.LastBundleConfig = LoadBundleConfig();
+        // Unlocks the machines up to the player's level.
+        user.CheckLevelUp(false);
         LobbyLogic.LobbyCardData = BuildCardData(user.LastBundleConfig);
 
         IncentiveManager.Instance.Init(user);

@@ -27,7 +27,7 @@ public class SaleDialog : MonoBehaviour
     {
         PurchaseDialog = purchaseDialog;
         Sale = SaleManager.Instance.ActiveSale;
-        DiscountText.text = Mathf.RoundToInt(Sale.PercentageDiscount * 100f) + "% OFF";
+        DiscountText.text = string.Format("{0:0}% OFF", Sale.PercentageDiscount * 100f);
         DiscountText.Commit();
         gameObject.SetActive(true);
     }

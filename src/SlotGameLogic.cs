@@ -83,7 +83,7 @@ public class SlotGameLogic
     public void ChangeBet(int step)
     {
         var bets = AllowedBets();
-        int i = Mathf.Clamp(bets.FindIndex(b => b.Amount == User.BetAmount) + step, 0, bets.Count - 1);
+        int i = Math.Max(0, Math.Min(bets.FindIndex(b => b.Amount == User.BetAmount) + step, bets.Count - 1));
         SetBet(bets[i].Amount);
     }
 
@@ -116,6 +116,7 @@ public class SlotGameLogic
     public double Payout(bool free)
     {
         double bet = User.BetAmount;
+        User.BuffManager.Buffs.RemoveAll(b => b is MeltingStickySymbolBuff && ((MeltingStickySymbolBuff)b).Spins <= 0);
         var lines = new List<int>();
         double win = Machine.Evaluate(bet / Machine.Config.Paylines.Count, lines);
         WinDisplayTime = 1f;

@@ -28,10 +28,12 @@ public class SlotLoader : MonoBehaviour
         UI = GetComponent<UILogic>();
         Target = FindObjectOfType<LoadTarget>();
         LatestMachine = Target.MachineName;
-        var asset = Resources.Load("Machines/" + LatestMachine + "/" + LatestMachine + "Config") as TextAsset;
-        var config = new SlotConfig(new MemoryStream(asset.bytes));
         var user = UserManager.Instance.User;
-        var bundle = user.LastBundleConfig == null ? null : user.LastBundleConfig.GetBundle(config.Name, UserManager.Instance.GetExperiment("Bundles"));
+        var bundle = user.LastBundleConfig == null ? null : user.LastBundleConfig.GetBundle(LatestMachine, UserManager.Instance.GetExperiment("Bundles"));
+        // A remote machine's downloaded bundle holds its config; a local one ships in Resources.
+        var config = new SlotConfig(new MemoryStream(Target.LoadType == "Remote"
+            ? File.ReadAllBytes(AssetBundleLoader.GetCachePath(LatestMachine + "Machine", bundle.Version))
+            : (Resources.Load("Machines/" + LatestMachine + "/" + LatestMachine + "Config") as TextAsset).bytes));
 
         SymbolViewPool.Instance.FlushAvailable();
         var machine = new SlotMachine(config);
@@ -56,7 +58,8 @@ public class SlotLoader : MonoBehaviour
         }
         UI.UpdateExp(user.Exp, true);
 
-        UI.OnUISpin += View.RaiseSpin;
+        // The modal backdrop takes the touches meant for the machine's buttons.
+        UI.OnUISpin += () => { if (UI.Modal == ModalMode.Off) View.RaiseSpin(); };
         UI.OnUIAddBet += () => ChangeBet(1);
         UI.OnUISubBet += () => ChangeBet(-1);
         UI.OnUIMenuClicked += OpenMenu;
@@ -71,6 +74,7 @@ public class SlotLoader : MonoBehaviour
         UserManager.Instance.QuestComplete += QuestComplete;
         OnRewardLink += (Action<string>)Delegate.CreateDelegate(typeof(Action<string>), UI, "Instance_OnRewardLink");
 
+        UI.Modal = ModalMode.Off;
         StateMachine.TransitionTo(new IdleGameState());
     }
 
@@ -94,7 +98,7 @@ public class SlotLoader : MonoBehaviour
 
     void ChangeBet(int step)
     {
-        if (StateMachine.CurrentState is IdleGameState && !View.Spinning)
+        if (UI.Modal == ModalMode.Off && StateMachine.CurrentState is IdleGameState && !View.Spinning)
         {
             GameLogic.ChangeBet(step);
         }
@@ -102,6 +106,10 @@ public class SlotLoader : MonoBehaviour
 
     void OpenMenu()
     {
+        if (UI.Modal != ModalMode.Off)
+        {
+            return;
+        }
         UI.Modal = ModalMode.Dialog;
         UI.MenuDialog.gameObject.SetActive(true);
     }

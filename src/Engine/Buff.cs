@@ -3,13 +3,14 @@ using System;
 namespace Engine
 {
     /// <summary>
-    /// A timed bonus held by the player. A null MachineName or BetResource applies to any.
+    /// A bonus held by the player until ExpireTime (UTC, none by default). A null MachineName or
+    /// BetResource applies to any.
     /// </summary>
     public class Buff
     {
         public string MachineName;
         public string BetResource;
-        public DateTime ExpireTime;
+        public DateTime ExpireTime = DateTime.MaxValue;
 
         public virtual bool IsValid(string machineName, string betResource)
         {

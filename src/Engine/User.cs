@@ -50,7 +50,6 @@ namespace Engine
         [JsonIgnore]
         public BundleConfig LastBundleConfig { get; set; }
 
-        [JsonIgnore]
         public Level Level
         {
             get { return GameConfig.Instance.Levels.Find(l => l.LevelNum == LevelNum) ?? GameConfig.Instance.Levels[0]; }

@@ -3,7 +3,7 @@ namespace UnityEngine
 {
     public static class Application
     {
-        public static string persistentDataPath { get { return EngineHost.PersistentDataPath; } }
+        public static string persistentDataPath { get { System.IO.Directory.CreateDirectory(EngineHost.PersistentDataPath); return EngineHost.PersistentDataPath; } }
         public static int targetFrameRate { get; set; } = -1;
 
         public static void LoadLevel(string name) { LoadLevelAsync(name); }

@@ -12,7 +12,6 @@ namespace UnityEngine
         public Collider collider { get { return owner.collider; } }
         public Renderer renderer { get { return owner.renderer; } }
         public override string name { get { return owner.name; } set { owner.name = value; } }
-        public string tag { get { return owner.tag; } set { owner.tag = value; } }
 
         internal virtual void Attach(GameObject go) { owner = go; }
         // The owner became active in the hierarchy (first time: Awake).

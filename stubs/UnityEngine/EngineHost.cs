@@ -150,17 +150,19 @@ namespace UnityEngine
         static void Kill(GameObject go)
         {
             if (go.destroyed) return;
+            // The object's own OnDestroy runs before its children go, as in the engine.
+            foreach (MonoBehaviour mb in go.components.OfType<MonoBehaviour>().Where(m => m.awoken).ToArray()) Send(mb, "OnDestroy");
             foreach (Transform child in go.transform.children.ToArray()) Kill(child.gameObject);
-            foreach (Component c in go.components.ToArray()) Kill(c);
+            foreach (Component c in go.components.ToArray()) Kill(c, false);
             go.destroyed = true;
             go.transform.SetParentRaw(null);
             objects.Remove(go);
         }
 
-        static void Kill(Component c)
+        static void Kill(Component c, bool notify = true)
         {
             MonoBehaviour mb = c as MonoBehaviour;
-            if (mb != null && mb.awoken) Send(mb, "OnDestroy");
+            if (notify && mb != null && mb.awoken) Send(mb, "OnDestroy");
             c.destroyed = true;
             if (!(c is Transform)) c.gameObject.components.Remove(c);
         }
@@ -170,7 +172,7 @@ namespace UnityEngine
             string name = levelToLoad;
             AsyncOperation op = levelOp;
             levelToLoad = null;
-            foreach (GameObject go in objects.Where(g => g.transform.parent == null && !g.keepOnLoad).ToArray()) Kill(go);
+            foreach (GameObject go in objects.Where(g => g.transform.parent == null && !g.keepOnLoad && !g.prefab).ToArray()) Kill(go);
             Time.timeSinceLevelLoad = 0;
             LoadedLevel = name;
             if (SceneBuilder == null || !SceneBuilder(name)) Debug.LogError("Level '" + name + "' couldn't be loaded");

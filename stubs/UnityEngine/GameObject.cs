@@ -12,7 +12,6 @@ namespace UnityEngine
         bool active;
 
         public int layer { get; set; }
-        public string tag { get; set; }
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
@@ -21,7 +20,6 @@ namespace UnityEngine
         {
             this.name = name;
             this.active = active;
-            tag = "Untagged";
             Transform t = new Transform();
             t.Attach(this);
             components.Add(t);
@@ -91,11 +89,6 @@ namespace UnityEngine
             found.AddRange(go.components.OfType<T>());
             foreach (Transform child in go.transform.children)
                 Collect(child.gameObject, found, includeInactive);
-        }
-
-        public static GameObject Find(string name)
-        {
-            return EngineHost.objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
     }
 }

@@ -77,7 +77,6 @@ namespace UnityEngine
             GameObject go = new GameObject(src.name, src.activeSelf || src.prefab);
             map[src] = go;
             go.layer = src.layer;
-            go.tag = src.tag;
             Transform t = go.transform;
             map[src.transform] = t;
             t.localPosition = src.transform.localPosition;
@@ -109,8 +108,9 @@ namespace UnityEngine
                 object v = f.GetValue(copy);
                 if (v is Delegate) f.SetValue(copy, null);
                 else if (v is Object && map.ContainsKey((Object)v)) f.SetValue(copy, map[(Object)v]);
-                else if ((v is Array || v is IList && v.GetType().IsGenericType) && ((IList)v).Cast<object>().Any(e => e is Object && map.ContainsKey((Object)e)))
+                else if (v is Array || v is IList && v.GetType().IsGenericType)
                 {
+                    // Arrays and lists are serialized by value: each copy gets its own.
                     IList list = v is Array ? (IList)((Array)v).Clone() : (IList)Activator.CreateInstance(v.GetType(), v);
                     for (int i = 0; i < list.Count; i++)
                         if (list[i] is Object && map.ContainsKey((Object)list[i])) list[i] = map[(Object)list[i]];

@@ -5,11 +5,7 @@ namespace UnityEngine
     {
         Material mat;
 
-        public Material material
-        {
-            get { return mat ?? (mat = new Material()); }
-            set { mat = value; }
-        }
+        public Material material { get { return mat ?? (mat = new Material()); } }
     }
 
     public class Material : Object

@@ -1,9 +1,8 @@
-// Stand-in for the Unity engine (UnityEngine): Screen (a 1024x768 display unless the host sets it) and SleepTimeout.
+// Stand-in for the Unity engine (UnityEngine): Screen (a 768-pixel-high display unless the host sets it) and SleepTimeout.
 namespace UnityEngine
 {
     public static class Screen
     {
-        public static int width { get; set; } = 1024;
         public static int height { get; set; } = 768;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
     }

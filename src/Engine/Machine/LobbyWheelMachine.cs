@@ -19,11 +19,6 @@ namespace Engine.Machine
             WheelRewardType.Charity, WheelRewardType.Jackpot };
 
         /// <summary>
-        /// Any machine XP counts as unlocked (GameConfig.GetMachineXP > 0).
-        /// </summary>
-        private const double UnlockXP = 1;
-
-        /// <summary>
         /// The bonus game deals cards for at most this many machines.
         /// </summary>
         private const int BonusGameBundles = 4;
@@ -86,7 +81,8 @@ namespace Engine.Machine
                 result.isNewMachine = GameConfig.GetMachineXP(result.AwardedBundle, User) <= 0;
                 if (result.isNewMachine)
                 {
-                    User.UpdateResource(new Resource { Name = GameConfig.GetMachineXPResourceKey(result.AwardedBundle), Count = UnlockXP });
+                    // Machine level 1's XP unlocks it.
+                    User.UpdateResource(new Resource { Name = GameConfig.GetMachineXPResourceKey(result.AwardedBundle), Count = GameConfig.Instance.MachineLevels[0].RequiredXP[result.AwardedBundle.Lobby - 1] });
                     return result;
                 }
             }

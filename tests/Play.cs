@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in is one static world: tests take turns.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the game as the host does, with fresh data and content folders, and plays it through
+/// the host's own input: Run, Click and the Screen it shows.
+/// </summary>
+public static class Play
+{
+    public static string Data, Content;
+
+    public static void Start(string scene = "PreLobby", Action setup = null)
+    {
+        EngineHost.Reset();
+        Parse.ParseObject.ResetServer();
+        FB.Reset();
+        AppStore.TestPays = false;
+        string root = Path.Combine(Path.GetTempPath(), "casino-tests", Guid.NewGuid().ToString("N"));
+        Data = Directory.CreateDirectory(Path.Combine(root, "data")).FullName;
+        Content = Directory.CreateDirectory(Path.Combine(root, "content")).FullName;
+        EngineHost.PersistentDataPath = Data;
+        PlatformConstants.S3_BASE = new Uri(Content).AbsoluteUri;
+        if (setup != null) setup();
+        Scenes.StartGame(scene);
+    }
+
+    /// <summary>Starts at PreLobby and runs until the lobby shows.</summary>
+    public static void Lobby(Action setup = null)
+    {
+        Start("PreLobby", setup);
+        Run(2);
+        Assert.Equal("LobbyFull", EngineHost.LoadedLevel);
+    }
+
+    public static void Run(float seconds) { Program.Run(seconds); }
+
+    public static void Click(string name, float wait = 0.1f)
+    {
+        Program.Click(name);
+        Run(wait);
+    }
+
+    public static string Screen() { return Program.Screen(); }
+
+    public static Engine.User User { get { return UserManager.Instance.User; } }
+
+    public static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+
+    /// <summary>The text an active object of that name shows.</summary>
+    public static string Text(string name)
+    {
+        GameObject go = EngineHost.AllObjects.First(g => g.name == name && g.activeInHierarchy);
+        return go.GetComponentInChildren<tk2dTextMesh>().text;
+    }
+
+    public static bool Shown(string name)
+    {
+        return EngineHost.AllObjects.Any(g => g.name == name && g.activeInHierarchy);
+    }
+
+    /// <summary>A file on the content server (the content folder).</summary>
+    public static void Serve(string path, string text)
+    {
+        string file = Path.Combine(Content, path);
+        Directory.CreateDirectory(Path.GetDirectoryName(file));
+        File.WriteAllText(file, text);
+    }
+}
