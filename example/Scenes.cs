@@ -32,6 +32,9 @@ public static class Scenes
     // Prefabs not named "...Prefab": fields the code only copies with Instantiate.
     static readonly string[] Prefabs = { "VFX", "flashVFX", "SaleDialog" };
 
+    // Boxes ticked in the saved scenes' inspector.
+    static readonly string[] Ticked = { "HideOnClick" };
+
     // Assets: referenced by scene objects, never part of the scene.
     static readonly Type[] Assets = { typeof(tk2dSpriteCollectionData), typeof(tk2dFontData) };
 
@@ -105,6 +108,7 @@ public static class Scenes
         path = new List<object>(path) { owner };
         foreach (FieldInfo f in owner.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
         {
+            if (f.FieldType == typeof(bool) && Ticked.Contains(f.Name)) f.SetValue(owner, true);
             if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || f.GetValue(owner) != null || CodeSet.Contains(f.Name)) continue;
             Type t = f.FieldType;
             if (t == typeof(string))

@@ -36,7 +36,7 @@ public class SlotMachine
         stickies.RemoveAll(s => s is MeltingStickySymbolBuff && --((MeltingStickySymbolBuff)s).Spins <= 0);
     }
 
-    void Fill()
+    public void Fill()
     {
         for (int r = 0; r < Stops.Length; r++)
         {

@@ -110,6 +110,7 @@ public class SlotView : MonoBehaviour
         Stickies = new List<StickySymbolBuff>(stickySymbols);
         if (showStickyTransition || forceUpdate)
         {
+            Machine.Fill();
             foreach (var sticky in Stickies)
             {
                 Machine.Board[sticky.Reel, sticky.Row] = sticky.Symbol;

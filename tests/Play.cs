@@ -17,6 +17,8 @@ public static class Play
 
     public static void Start(string scene = "PreLobby", Action setup = null)
     {
+        // The cloud stand-in answers on pool threads: no waiting for the pool to grow while frames run.
+        System.Threading.ThreadPool.SetMinThreads(8, 8);
         EngineHost.Reset();
         Parse.ParseObject.ResetServer();
         FB.Reset();

@@ -93,6 +93,8 @@ namespace UnityEngine
         {
             levelToLoad = null;
             foreach (GameObject go in objects.ToArray()) Kill(go);
+            // Objects made by OnDestroy handlers above (a singleton asked for again) go too.
+            foreach (GameObject go in objects.ToArray()) Kill(go);
             objects.Clear();
             toDestroy.Clear();
             routines.Clear();

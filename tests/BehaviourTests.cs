@@ -1,0 +1,416 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Assets.SlotMachineLogic;
+using UnityEngine;
+using Xunit;
+
+public class BehaviourTests
+{
+    // A behaviour placed in the lobby as a saved scene holds it; Place also runs its Start.
+    static Component Make(Type t)
+    {
+        Play.Lobby();
+        return Scenes.Create(t.Name, t).GetComponent(t);
+    }
+
+    static T Make<T>() where T : Component { return (T)Make(typeof(T)); }
+
+    static T Place<T>() where T : Component
+    {
+        T c = Make<T>();
+        Play.Run(0.1f);
+        return c;
+    }
+
+    static void Press(object owner, string button)
+    {
+        Assert.True(((tk2dUIItem)owner.GetType().GetField(button).GetValue(owner)).SimulateClick());
+        Play.Run(0.1f);
+    }
+
+    static GameObject Only(string name) { return EngineHost.AllObjects.Single(g => g.name == name); }
+
+    [Fact]
+    public void CardTestFlipButtonTurnsTheCardOverFiveSeconds()
+    {
+        Play.Start("CardTest");
+        PlayingCard card = Play.Find<PlayingCard>();
+        Assert.True(Play.Shown("Back") && !Play.Shown("Face"));
+        Play.Click("Flip", 2.4f);
+        Assert.True(Play.Shown("Back") && card.transform.localScale.x < 0.1f);
+        Play.Run(0.2f);
+        Assert.True(Play.Shown("Face") && !Play.Shown("Back"));
+        Play.Run(2.6f);
+        Assert.Equal(Vector3.one, card.transform.localScale);
+        Play.Click("Flip", 5.1f);
+        Assert.False(card.FaceUp);
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void PlayingCardCallsBackOnceTheFlipIsDone(bool immediate)
+    {
+        Play.Start("CardTest");
+        PlayingCard card = Play.Find<PlayingCard>();
+        int done = 0, killed = 0;
+        card.FlipTo(true, () => killed++, false, 1f);
+        card.FlipTo(true, () => done++, immediate, 1f);
+        Assert.Equal(immediate ? 1 : 0, done);
+        Play.Run(1.1f);
+        Assert.True(done == 1 && killed == 0 && card.FaceUp && Play.Shown("Face"));
+        Assert.Equal(Vector3.one, card.transform.localScale);
+    }
+
+    [Fact]
+    public void TestHelpPanelShowsEgyptSymbolsAndPayouts()
+    {
+        Play.Start("TestHelpPanel");
+        Play.Run(0.1f);
+        Assert.Equal("Egypt", Play.Text("TitleText"));
+        Assert.Contains("Wild  2x 2  3x 30  4x 150  5x 750\n", Play.Text("PaytableText"));
+        string screen = Play.Screen();
+        foreach (string symbol in new[] { "Ankh", "Scarab", "Eye", "Cat", "Sphinx", "Pharaoh", "Wild" })
+            Assert.Contains("<" + symbol + ">", screen);
+    }
+
+    [Theory]
+    [InlineData(3, false, true)]
+    [InlineData(4, false, false)]
+    [InlineData(4, true, true)]
+    [InlineData(3, true, false)]
+    public void ActiveOnLevelShowsFromItsLevelOrBelowWhenInverted(int level, bool invert, bool shown)
+    {
+        ActiveOnLevelScript s = Make<ActiveOnLevelScript>();
+        Play.User.LevelNum = 3;
+        s.Level = level;
+        s.Invert = invert;
+        Play.Run(0.1f);
+        Assert.Equal(shown, s.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void HideIfNotWebHidesItsObject()
+    {
+        Assert.False(Place<HideIfNotWeb>().gameObject.activeSelf);
+    }
+
+    [Theory]
+    [InlineData(typeof(LoadTarget))]
+    [InlineData(typeof(PersistObject))]
+    public void KeptAcrossSceneLoads(Type type)
+    {
+        Play.Start("PreLobby");
+        GameObject go = Scenes.Create("Kept", type);
+        Play.Run(0.1f);
+        Assert.Equal("LobbyFull", EngineHost.LoadedLevel);
+        Assert.True(go != null && go.activeSelf);
+    }
+
+    [Fact]
+    public void PlayAudioScriptPlaysItsClipAtItsVolume()
+    {
+        PlayAudioScript s = Make<PlayAudioScript>();
+        s.Audio = new AudioClip("Chime", 2f);
+        s.Volume = 0.5f;
+        Play.Run(0.1f);
+        Assert.Contains("Chime", AudioSource.Played);
+        Assert.Equal(0.5f, SlotsAudioManager.Instance.GetComponents<AudioSource>().Single(a => a.clip.name == "Chime").volume);
+    }
+
+    [Fact]
+    public void EffectsAreSpawnedAtTheirPlace()
+    {
+        Play.Lobby();
+        GameObject go = Scenes.Create("Effects", typeof(SpawnVFXScript), typeof(LobbyVFXScript));
+        go.transform.position = new Vector3(10, 0, 0);
+        go.GetComponent<SpawnVFXScript>().VFX.transform.position = new Vector3(1, 2, 3);
+        Play.Run(0.1f);
+        Transform vfx = Only("VFX(Clone)").transform, flash = Only("flashVFX(Clone)").transform;
+        Assert.Same(go.transform, vfx.parent);
+        Assert.Equal(new Vector3(1, 2, 3), vfx.localPosition);
+        Assert.True(flash.parent == null);
+        Assert.Equal(new Vector3(61, 50, 586), flash.position);
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void EffectDestroysItselfOnceItsParticlesAreDone(bool deleteOnFinish)
+    {
+        Make<SpawnVFXScript>().VFX.GetComponent<FXExpirationBehaviour>().shouldDeleteOnFinish = deleteOnFinish;
+        Play.Run(4.8f);
+        GameObject vfx = Only("VFX(Clone)");
+        Play.Run(0.4f);
+        Assert.Equal(deleteOnFinish, vfx == null);
+    }
+
+    [Fact]
+    public void TextureLoadManagerReloadsOnStartAndUnloadsOnDestroy()
+    {
+        TextureLoadManager m = Make<TextureLoadManager>();
+        tk2dSpriteCollectionData collection = m.ManagedSprites[0].Collection;
+        collection.UnloadTextures();
+        Play.Run(0.1f);
+        Assert.True(collection.TexturesLoaded);
+        UnityEngine.Object.Destroy(m.gameObject);
+        Play.Run(0.1f);
+        Assert.False(collection.TexturesLoaded);
+    }
+
+    [Fact]
+    public void CollectCreditBouncesEveryFiveSecondsWhileReady()
+    {
+        CollectCreditButton b = Place<CollectCreditButton>();
+        Transform credit = b.CreditSprite.transform;
+        b.IsReady = true;
+        foreach (float at in new[] { 5f, 10f })
+        {
+            Play.Run(at - 0.1f - Time.timeSinceLevelLoad);
+            Assert.Equal(Vector3.zero, credit.localPosition);
+            Play.Run(0.2f);
+            Assert.True(credit.localPosition.y > 0);
+        }
+    }
+
+    [Fact]
+    public void CollectCreditDropsAwayOnClickWhenReady()
+    {
+        CollectCreditButton b = Place<CollectCreditButton>();
+        b.IsReady = false;
+        b.Button.SimulateClick();
+        Assert.False(b.CreditSprite.gameObject.activeSelf);
+        b.IsReady = true;
+        Press(b, "Button");
+        Play.Run(0.5f);
+        Assert.True(b.IsReady && b.CreditSprite.transform.localPosition.y < 0);
+        Play.Run(0.3f);
+        Assert.False(b.IsReady || b.CreditSprite.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void CreditViewRollsToEachBalanceAndCatchesUpOnResume()
+    {
+        CreditView v = Place<CreditView>();
+        v.ListenForChanges(Play.User);
+        double start = Play.User.Credits;
+        Assert.Equal(string.Format("{0:#,###0.00}", start), v.CreditText.text);
+        Play.User.Credits = start + 3000;
+        Play.Run(1.5f);
+        Assert.InRange(v.CreditValue, start + 1000, start + 2000);
+        v.PauseUpdates();
+        Play.User.Credits = start + 5000;
+        Play.Run(1.6f);
+        Assert.Equal(start + 3000, v.CreditValue);
+        Play.Run(3.1f);
+        Assert.Equal(start + 3000, v.CreditValue);
+        v.ResumeUpdates();
+        Play.Run(3.1f);
+        Assert.Equal(start + 5000, v.CreditValue);
+    }
+
+    [Theory]
+    [InlineData(0, "1")]
+    [InlineData(1299, "2")]
+    [InlineData(1300, "3")]
+    public void LobbyLevelUIShowsTheLevelOfTheExperience(double exp, string level)
+    {
+        LobbyLevelUI ui = Place<LobbyLevelUI>();
+        ui.Exp = exp;
+        Assert.Equal(level, ui.Numbers.text);
+    }
+
+    // Each dialog button reports to its listener; one-shot callbacks are cleared once fired.
+    [Theory]
+    [InlineData(typeof(NetworkIssuesDialog), "OKButton", "OnClose", false, 2)]
+    [InlineData(typeof(OutOfCreditsDialog), "BuyButton", "OnBuy", false, 2)]
+    [InlineData(typeof(OutOfCreditsDialog), "CloseButton", "OnClose", false, 2)]
+    [InlineData(typeof(MachineLevelUpDialog), "OkButton", "OnClose", true, 1)]
+    [InlineData(typeof(LevelUpSpinDialog), "OkButton", "OnClose", true, 1)]
+    [InlineData(typeof(LevelUpSpinDialog), "SpinButton", "OnGotoWheel", true, 2)]
+    [InlineData(typeof(SingleButtonDialog), "Button", "OnClicked", true, 1)]
+    public void DialogButtonReportsToItsListener(Type type, string button, string member, bool hides, int twice)
+    {
+        Component d = Make(type);
+        Play.Run(0.1f);
+        int calls = 0;
+        Action a = () => calls++;
+        EventInfo e = type.GetEvent(member);
+        if (e != null) e.AddEventHandler(d, a);
+        else type.GetProperty(member).SetValue(d, a);
+        Press(d, button);
+        Assert.Equal(!hides, d.gameObject.activeSelf);
+        d.gameObject.SetActive(true);
+        Press(d, button);
+        Assert.Equal(twice, calls);
+    }
+
+    [Fact]
+    public void SingleButtonDialogHidesBeforeItsCallbackWhenAsked()
+    {
+        SingleButtonDialog d = Make<SingleButtonDialog>();
+        bool shownInCallback = true;
+        d.HideOnClick = true;
+        d.Show();
+        Play.Run(0.1f);
+        d.OnClicked = () => shownInCallback = d.gameObject.activeSelf || d.BlackoutBG.activeSelf;
+        Press(d, "Button");
+        Assert.False(shownInCallback);
+    }
+
+    [Fact]
+    public void OutOfCreditsCloseTriggersTheAdHookBeforeListeners()
+    {
+        OutOfCreditsDialog d = Place<OutOfCreditsDialog>();
+        string hook = null;
+        d.OnClose += () => hook = AdManager.Instance.TriggeredHooks.LastOrDefault();
+        Press(d, "CloseButton");
+        Assert.Equal("close_out_of_credits", hook);
+    }
+
+    [Fact]
+    public void LevelUpDialogsPopUpWithTheirNumbers()
+    {
+        MachineLevelUpDialog m = Place<MachineLevelUpDialog>();
+        LevelUpSpinDialog l = Scenes.Create("Spin", typeof(LevelUpSpinDialog)).GetComponent<LevelUpSpinDialog>();
+        m.gameObject.SetActive(false);
+        l.gameObject.SetActive(false);
+        m.Show("Egypt", 4, 1234.6, 500);
+        l.Show(7, 3);
+        Assert.True(m.gameObject.activeSelf && l.gameObject.activeSelf);
+        Assert.Equal(new[] { Vector3.zero, Vector3.zero }, new[] { m.transform.localScale, l.transform.localScale });
+        Play.Run(0.6f);
+        Assert.Equal(new[] { Vector3.one, Vector3.one }, new[] { m.transform.localScale, l.transform.localScale });
+        Assert.Equal("Egypt", m.MachineImage.CurrentSpriteName);
+        Assert.Equal(new[] { "4", 1235.ToString("n0"), "500", "7", "3" },
+            new[] { m.MachineLevelText.text, m.LevelUpBonusText.text, m.DailyBonusText.text, l.LevelText.text, l.SpinText.text });
+    }
+
+    [Theory]
+    [InlineData("MapButton", ClickAction.Map)]
+    [InlineData("PurchaseButton", ClickAction.Purchase)]
+    [InlineData("HelpButton", ClickAction.Help)]
+    [InlineData("CloseButton", ClickAction.Close)]
+    [InlineData("SupportButton", ClickAction.Support)]
+    public void MenuButtonsReportTheirAction(string button, ClickAction action)
+    {
+        MenuDialog m = Place<MenuDialog>();
+        var got = new List<ClickAction>();
+        m.OnClick += (s, e) => got.Add(e.ClickAction);
+        Press(m, button);
+        Assert.Equal(new[] { action }, got);
+    }
+
+    [Theory]
+    [InlineData("MuteMusic", "sound_control_music_")]
+    [InlineData("MuteSound", "sound_control_effects_")]
+    public void MenuMuteButtonsToggleTheSettingAndIcon(string button, string icon)
+    {
+        MenuDialog m = Place<MenuDialog>();
+        int changed = 0;
+        m.OnSoundSettingsChanged += () => changed++;
+        PropertyInfo flag = typeof(Engine.User).GetProperty(button);
+        tk2dSprite sprite = ((tk2dUIItem)typeof(MenuDialog).GetField(button).GetValue(m)).GetComponent<tk2dSprite>();
+        Assert.Equal(icon + "on", sprite.CurrentSpriteName);
+        Press(m, button);
+        Assert.True((bool)flag.GetValue(Play.User));
+        Assert.Equal(icon + "off", sprite.CurrentSpriteName);
+        Press(m, button);
+        Assert.Equal(icon + "on", sprite.CurrentSpriteName);
+        Assert.False((bool)flag.GetValue(Play.User));
+        Assert.Equal(2, changed);
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void MenuShowsTheSaleStickerOnlyDuringASale(bool sale)
+    {
+        MenuDialog m = Make<MenuDialog>();
+        Play.User.LevelNum = 3;
+        Play.User.Experiments["Sale40Off1"] = sale ? 1 : 0;
+        Play.Run(0.1f);
+        Assert.Equal(sale, m.SaleSticker.activeSelf);
+        Assert.Equal(sale ? "40%\nOFF" : "0%\nOFF", m.SalePercentageDiscount.text);
+    }
+
+    [Fact]
+    public void ToasterShowsTheGivenFieldsAndKeepsTheRest()
+    {
+        ToasterView t = Place<ToasterView>();
+        t.DescriptionText.text = "kept";
+        t.Populate(new ToasterConfig { Title = "Level Up!", Description = "", Image = ToasterView.DiamondImage });
+        Assert.Equal(new[] { "Level Up!", "kept" }, new[] { t.TitleText.text, t.DescriptionText.text });
+        Assert.Equal("xp_diamond", t.ImageSprite.CurrentSpriteName);
+    }
+
+    [Fact]
+    public void PurchaseButtonShowsSelectionAndReportsItsID()
+    {
+        PurchaseButton b = Place<PurchaseButton>();
+        b.Setup("pack1", 1000, 20, 1200, 499, true);
+        Assert.Equal(new[] { "buy_bar_select", "buy_check_yes" }, new[] { b.Bar.CurrentSpriteName, b.Checkbox.CurrentSpriteName });
+        Assert.Equal("$4.99", b.Cost.text);
+        string id = null;
+        b.OnSelected += s => id = s;
+        Assert.True(b.GetComponent<tk2dUIItem>().SimulateClick());
+        Assert.Equal("pack1", id);
+        b.Selected = false;
+        Assert.Equal(new[] { "buy_bar_unselect", "buy_check_no" }, new[] { b.Bar.CurrentSpriteName, b.Checkbox.CurrentSpriteName });
+    }
+
+    [Fact]
+    public void SymbolViewPoolResetsAndReusesReleasedViews()
+    {
+        SymbolView prefab = Place<SymbolView>();
+        SymbolViewPool pool = SymbolViewPool.Instance;
+        pool.FlushAvailable();
+        SymbolView a = pool.GetSymbolView(prefab);
+        Assert.NotSame(prefab, a);
+        a.transform.parent = prefab.transform;
+        a.Symbol = "Ankh";
+        a.CurrentReelIndex = 2;
+        pool.ReleaseSymbolView(a);
+        Assert.True(!a.gameObject.activeSelf && a.transform.parent == null && a.Symbol == null && a.CurrentReelIndex == -1);
+        Assert.True(pool.GetSymbolView(prefab) == a && a.gameObject.activeSelf);
+        SymbolView b = pool.GetSymbolView(prefab);
+        Assert.True(b != a && b != prefab);
+    }
+
+    [Fact]
+    public void SymbolViewPoolChangeExpValueRaisesTheEvent()
+    {
+        Play.Start();
+        SymbolViewPool pool = SymbolViewPool.Instance;
+        double seen = -1;
+        Action a = () => seen = pool.ExpValue;
+        pool.ExpValueChanged += a;
+        pool.ChangeExpValue(42);
+        pool.ExpValueChanged -= a;
+        Assert.Equal(42, seen);
+    }
+
+    [Theory]
+    [InlineData(true, "appKey")]
+    [InlineData(false, "")]
+    public void DynamicParseInitTakesTheRegisteredKeysElseItsOwn(bool registered, string id)
+    {
+        Play.Start("PreLobby");
+        var configs = (List<object>)typeof(PlatformConstants).GetField("PlatformConfigs", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        ParseConfig config = new ParseConfig("appKey", "netKey");
+        if (registered) configs.Add(config);
+        Parse.ParseInitializeBehaviour.Initialize("stale", "stale");
+        try
+        {
+            Scenes.Create("Parse", typeof(DynamicParseInitializeBehaviour));
+        }
+        finally
+        {
+            configs.Remove(config);
+        }
+        Assert.Equal(id, Parse.ParseInitializeBehaviour.ApplicationId);
+        Assert.Equal(registered ? "netKey" : "", Parse.ParseInitializeBehaviour.DotnetKey);
+    }
+}

@@ -1,0 +1,227 @@
+using System;
+using System.IO;
+using System.Linq;
+using Engine;
+using Parse;
+using Serialization;
+using UnityEngine;
+using Xunit;
+
+public class PlayerDataTests
+{
+    static User NewUser(double exp, double credits = 10000)
+    {
+        User u = new User { Exp = exp, Credits = credits };
+        u.EnsureSetup();
+        u.SetupNewUser();
+        return u;
+    }
+
+    static User Cloud()
+    {
+        ParseUser p = (ParseUser)ParseObject.GetQuery("_User").WhereEqualTo("facebookId", FB.UserId).FirstOrDefaultAsync().Result;
+        return p == null || !p.ContainsKey("json") ? null : UnitySerializer.JSONDeserialize<User>(p.Get<string>("json"));
+    }
+
+    [Fact]
+    public void PlayerRoundTripsThroughTheDeviceSave()
+    {
+        Play.Lobby();
+        User u = Play.User;
+        u.Credits = 123456;
+        u.Exp = 1500;
+        u.CheckLevelUp(true);
+        u.SaleTimestamps["Sale40Off1"] = DateTime.UtcNow.AddHours(-2);
+        u.BuffManager.Buffs.Add(new StickySymbolBuff { Reel = 2, Row = 1, Symbol = "Wild", ExpireTime = DateTime.UtcNow.AddHours(1) });
+        UserManager.Instance.Save(true);
+        string before = UnitySerializer.JSONSerialize(u.ToSerializableCopy(), false);
+        string old = Play.Data;
+        Play.Start("PreLobby", () => { foreach (string f in Directory.GetFiles(old)) File.Copy(f, Path.Combine(Play.Data, Path.GetFileName(f))); });
+        Assert.Equal(before, UnitySerializer.JSONSerialize(Play.User.ToSerializableCopy(), false));
+    }
+
+    [Fact]
+    public void SavesRotateThroughThreeFilesAndBackUpAfterAHundred()
+    {
+        Play.Lobby();
+        for (int i = 0; i < 3; i++)
+        {
+            int next = (Play.User.SaveCycle + 1) % 3;
+            Play.User.Credits = i;
+            UserManager.Instance.Save(true);
+            User f = UnitySerializer.DeserializeFromFile<User>(LocalFilePersistence.DATA_FILES[next]);
+            Assert.Equal((next, next, (double)i), (Play.User.SaveCycle, f.SaveCycle, f.Credits));
+        }
+        Assert.Equal(Play.User.Credits + "," + Play.User.Exp, File.ReadAllText(Path.Combine(Play.Data, "Mini.dat")));
+        for (int i = 0; i < 101; i++) UserManager.Instance.Save(true);
+        Assert.Equal(Play.User.UserID, UnitySerializer.DeserializeFromFile<User>("Backup.dat").UserID);
+    }
+
+    [Theory]
+    [InlineData(100, 10500, 450, true)]
+    [InlineData(100, 10500, 500, false)]      // EXP gap not below the level's span
+    [InlineData(100, 1010000, 450, false)]    // credit gap too big
+    [InlineData(100, 10000, 450, false)]      // no credit gain
+    [InlineData(100, 10500, 100, false)]      // no EXP gain
+    [InlineData(122500, 10500, 122600, false)] // top level
+    public void MiniDataRaisesALoadedPlayerWithinLimits(double exp, double miniCredits, double miniExp, bool raised)
+    {
+        Play.Start("PreLobby", () =>
+        {
+            UnitySerializer.SerializeToFile(NewUser(exp), "User4.dat");
+            File.WriteAllText(Path.Combine(Play.Data, "Mini.dat"), miniCredits + "," + miniExp);
+        });
+        Assert.Equal(raised ? miniCredits : 10000, Play.User.Credits);
+        Assert.Equal(raised ? miniExp : exp, Play.User.Exp);
+    }
+
+    [Fact]
+    public void LoadFallsBackToTheBackupThenFails()
+    {
+        User saved = NewUser(0);
+        Play.Start("PreLobby", () =>
+        {
+            foreach (string f in LocalFilePersistence.DATA_FILES) File.WriteAllText(Path.Combine(Play.Data, f), "{broken");
+            UnitySerializer.SerializeToFile(saved, "Backup.dat");
+        });
+        Assert.Equal(saved.UserID, Play.User.UserID);
+        Assert.Contains("Blob_Load_Backup_Success", File.ReadAllText(Path.Combine(Play.Data, "Stats.log")));
+        File.Delete(Path.Combine(Play.Data, "Backup.dat"));
+        Exception e = Assert.Throws<Exception>(() => new LocalFilePersistence().LoadUser(u => { }));
+        Assert.Equal("User Load Failed", e.Message);
+        Play.Start();
+        Assert.NotEqual(saved.UserID, Play.User.UserID);
+    }
+
+    [Fact]
+    public void FacebookButtonSavesThePlayerToTheCloud()
+    {
+        Play.Lobby(() =>
+        {
+            User u = NewUser(500, 40000);
+            u.Experiments["FacebookLogin"] = 1;
+            UnitySerializer.SerializeToFile(u, "User4.dat");
+        });
+        Play.Click("FacebookButton");
+        Play.Click("LoginButton");
+        Play.Run(5);
+        Assert.Equal(42500, Play.User.Credits);
+        Assert.True(Play.User.IsFBUser);
+        Assert.Equal(500, Cloud().Exp);
+        Assert.Equal(27000, Cloud().Credits); // a new cloud player, levelled to 2
+        Play.User.Exp = 2000;
+        UserManager.Instance.Save(true);
+        Play.Run(0.5f);
+        Assert.Equal(2000, Cloud().Exp);
+    }
+
+    [Fact]
+    public void CloudWithoutLoginLoadsNullAndWritesNothing()
+    {
+        Play.Lobby();
+        bool loaded = false, saved = false;
+        ParsePersistence parse = new ParsePersistence();
+        parse.LoadUser(u => loaded = u == null);
+        parse.SaveUser(Play.User, () => saved = true);
+        Play.Run(0.5f);
+        Assert.True(loaded && saved);
+        Assert.Null(ParseObject.GetQuery("_User").FirstOrDefaultAsync().Result);
+    }
+
+    [Fact]
+    public void CloudSyncRaisesLocalExpAndNeverSavesALowerOne()
+    {
+        Play.Lobby();
+        FB.Login("user_friends", null);
+        ParseUser p = ParseFacebookUtils.LogInAsync(FB.UserId, FB.AccessToken, FB.AccessTokenExpiresAt).Result;
+        p["json"] = UnitySerializer.JSONSerialize(NewUser(1300), true);
+        p.SaveAsync().Wait();
+        double credits = Play.User.Credits;
+        Play.Find<LobbyFullLogic>().StartCoroutine(UserManager.Instance.TryFacebookPersistenceSync());
+        Play.Run(2);
+        Assert.Equal(1300, Play.User.Exp);
+        Assert.Equal(3, Play.User.Level.LevelNum);
+        Assert.Equal(credits + 5000, Play.User.Credits);
+        Assert.Equal(2, Play.User.GetResource("LobbyWheelSpins").Count);
+        Play.User.Exp = 1000;
+        UserManager.Instance.Save(true);
+        Play.Run(0.5f);
+        Assert.Equal(1300, Cloud().Exp);
+    }
+
+    [Theory]
+    [InlineData(1500, "3", "1,500", "Next: 2.6K")]
+    [InlineData(200000, "30", "200,000", "MAX LEVEL!")]
+    public void SlotShowsThePlayerLevel(double exp, string level, string shown, string next)
+    {
+        Play.Lobby();
+        Play.User.Exp = exp;
+        Play.User.CheckLevelUp(false);
+        Play.Click("LobbyCardPrefab(Clone)", 3);
+        Assert.Equal(level, Play.Text("LevelText"));
+        Assert.Equal(shown, Play.Text("LevelDisplay"));
+        Assert.Equal(next, Play.Text("NextLevel"));
+    }
+
+    [Fact]
+    public void SaveWaitsForTheNextFrameUnlessImmediate()
+    {
+        Play.Lobby();
+        string mini = Path.Combine(Play.Data, "Mini.dat");
+        UserManager.Instance.Save(true);
+        Play.User.Credits = 777;
+        UserManager.Instance.Save();
+        Assert.NotEqual("777,0", File.ReadAllText(mini));
+        Play.Run(0.1f);
+        Assert.Equal("777,0", File.ReadAllText(mini));
+    }
+
+    [Fact]
+    public void ExperimentsAndResourcesFollowTheirRules()
+    {
+        Play.Lobby();
+        int v = UserManager.Instance.GetExperiment("FBNotifs");
+        Assert.InRange(v, 0, 1);
+        Assert.Equal(v, UserManager.Instance.GetExperiment("FBNotifs"));
+        Assert.Equal(0, UserManager.Instance.GetExperiment("Unknown"));
+        Assert.False(Play.User.Experiments.ContainsKey("Unknown"));
+        double credits = Play.User.Credits;
+        Play.User.UpdateResources(new System.Collections.Generic.List<Resource> { new Resource { Name = "Credits", Count = 5 }, new Resource { Name = "Gems", Count = 2 }, new Resource { Name = "Gems", Count = 1 } });
+        Assert.Equal(credits + 5, Play.User.Credits);
+        Assert.Equal(3, Play.User.GetResource("Gems").Count);
+        Assert.False(Play.User.Resources.ContainsKey("Credits"));
+        Assert.Equal(0, Play.User.GetResource("None").Count);
+        Assert.False(Play.User.Resources.ContainsKey("None"));
+    }
+
+    [Theory]
+    [InlineData(0, "1")]
+    [InlineData(399, "1")]
+    [InlineData(400, "2")]
+    [InlineData(1e12, "30")]
+    public void LobbyLevelShowsTheLevelForExp(double exp, string level)
+    {
+        Play.Lobby();
+        LobbyLevelUI ui = new GameObject("LobbyLevel").AddComponent<LobbyLevelUI>();
+        ui.Numbers = new GameObject("Numbers").AddComponent<tk2dTextMesh>();
+        ui.Exp = exp;
+        Assert.Equal(level, ui.Numbers.text);
+    }
+
+    [Theory]
+    [InlineData(0, 2, false, false)]
+    [InlineData(400, 2, false, true)]
+    [InlineData(0, 2, true, true)]
+    [InlineData(400, 2, true, false)]
+    public void ActiveOnLevelFollowsThePlayerLevel(double exp, int level, bool invert, bool active)
+    {
+        Play.Lobby();
+        Play.User.Exp = exp;
+        Play.User.CheckLevelUp(false);
+        ActiveOnLevelScript s = new GameObject("OnLevel").AddComponent<ActiveOnLevelScript>();
+        s.Level = level;
+        s.Invert = invert;
+        Play.Run(0.1f);
+        Assert.Equal(active, Play.Shown("OnLevel"));
+    }
+}
