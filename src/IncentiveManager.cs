@@ -129,7 +129,6 @@ class IncentiveManager
 		// ones are just removed.
 		if(PlatformConstants.AfterNoonIncentive != null) {
 			User.PendingIncentives.Add(PlatformConstants.AfterNoonIncentive);
-			// Refires: clearing the old ones cancelled their id, which the platform's notification shares.
 			PlatformConstants.AfterNoonIncentive.Refresh();
 		}
 	}

@@ -59,13 +59,14 @@ public class SlotMachine
         {
             var line = Config.Paylines[l];
             string symbol = null;
-            int count = 0;
+            int count = 0, wilds = 0;
             for (; count < line.Length; count++)
             {
                 string s = Board[count, line[count]];
                 if (symbol == null && s != Config.Wild)
                 {
                     symbol = s;
+                    wilds = count;
                 }
                 else if (s != Config.Wild && s != symbol)
                 {
@@ -73,9 +74,11 @@ public class SlotMachine
                 }
             }
             double[] pays;
-            if (Config.Paytable.TryGetValue(symbol ?? Config.Wild, out pays) && pays[count - 1] > 0)
+            double pay = Config.Paytable.TryGetValue(symbol ?? Config.Wild, out pays) ? pays[count - 1] : 0;
+            if (wilds > 0 && Config.Paytable.TryGetValue(Config.Wild, out pays)) pay = System.Math.Max(pay, pays[wilds - 1]);
+            if (pay > 0)
             {
-                total += pays[count - 1] * lineBet;
+                total += pay * lineBet;
                 winningLines.Add(l);
             }
         }

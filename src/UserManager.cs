@@ -63,29 +63,25 @@ public class UserManager : MonoBehaviour
             return;
         }
 
-        bool answered = false;
+        User user = null;
         try
         {
-            PlatformConstants.Persistence[index].LoadUser(user =>
-            {
-                answered = true;
-                if(user == null)
-                {
-                    LoadFrom(index + 1, onDone);
-                    return;
-                }
-                user.EnsureSetup();
-                Migration.Migrate(user.GameVersion, PlatformConstants.GAME_VERSION, user);
-                user.GameVersion = PlatformConstants.GAME_VERSION;
-                User = user;
-                onDone();
-            });
+            PlatformConstants.Persistence[index].LoadUser(u => user = u);
         }
-        catch(Exception e) when(!answered)
+        catch(Exception e)
         {
             Debug.Log("User load failed: " + e.Message);
-            LoadFrom(index + 1, onDone);
         }
+        if(user == null)
+        {
+            LoadFrom(index + 1, onDone);
+            return;
+        }
+        user.EnsureSetup();
+        Migration.Migrate(user.GameVersion, PlatformConstants.GAME_VERSION, user);
+        user.GameVersion = PlatformConstants.GAME_VERSION;
+        User = user;
+        onDone();
     }
 
     /// <summary>

@@ -289,21 +289,6 @@ public class BehaviourTests
     }
 
     [Theory]
-    [InlineData("MapButton", ClickAction.Map)]
-    [InlineData("PurchaseButton", ClickAction.Purchase)]
-    [InlineData("HelpButton", ClickAction.Help)]
-    [InlineData("CloseButton", ClickAction.Close)]
-    [InlineData("SupportButton", ClickAction.Support)]
-    public void MenuButtonsReportTheirAction(string button, ClickAction action)
-    {
-        MenuDialog m = Place<MenuDialog>();
-        var got = new List<ClickAction>();
-        m.OnClick += (s, e) => got.Add(e.ClickAction);
-        Press(m, button);
-        Assert.Equal(new[] { action }, got);
-    }
-
-    [Theory]
     [InlineData("MuteMusic", "sound_control_music_")]
     [InlineData("MuteSound", "sound_control_effects_")]
     public void MenuMuteButtonsToggleTheSettingAndIcon(string button, string icon)

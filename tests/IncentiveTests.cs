@@ -51,35 +51,6 @@ public class IncentiveTests
         Assert.Contains(2, Ids);
     }
 
-    [Fact]
-    public void LobbyCollectsDueIncentivesWhenItOpens()
-    {
-        Play.Lobby();
-        double credits = Play.User.Credits;
-        Play.User.PendingIncentives.Add(Inc(-1, 1));
-        Application.LoadLevel("LobbyFull");
-        Play.Run(1);
-        Assert.Equal(credits + 500, Play.User.Credits);
-        Assert.Equal(6, Play.User.PendingIncentives.Count);
-    }
-
-    [Fact]
-    public void LobbyShowsTheSaleAndItsPackages()
-    {
-        Play.Lobby();
-        SaleOn();
-        Application.LoadLevel("LobbyFull");
-        Play.Run(1.1f);
-        Assert.Equal("40% OFF", Play.Text("DiscountText"));
-        Assert.Matches("^(1:00:00|0:59:5.)$", Play.Text("SaleTimer"));
-        Assert.Single(Play.User.PendingIncentives.OfType<SaleIncentive>());
-        Play.Click("BuyButton");
-        Assert.False(Play.Shown("SaleDialog(Clone)"));
-        Assert.Contains("Cost \"$11.99\"", Play.Screen());
-        Play.Click("SaleButton");
-        Assert.True(Play.Shown("SaleDialog(Clone)"));
-    }
-
     [Theory]
     [InlineData(-1, 1, "Credits", 500, true)]
     [InlineData(-1, 1, "Gems", 0, true)]

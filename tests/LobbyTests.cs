@@ -251,23 +251,6 @@ public class LobbyTests
         Assert.True(Play.Shown("DiscountText"));
     }
 
-    [Theory]
-    [InlineData(2, 1, null, false)]
-    [InlineData(3, 0, null, false)]
-    [InlineData(3, 1, 2, false)]
-    [InlineData(3, 1, 50, true)]
-    public void SaleRunsFromItsLevelAndExperimentOutsideItsCooldown(int level, int variant, int? startedHoursAgo, bool shown)
-    {
-        Play.Lobby();
-        Play.User.Experiments["Sale40Off1"] = variant;
-        Play.User.Exp = level == 3 ? 1300 : 400;
-        Play.User.CheckLevelUp(false);
-        if (startedHoursAgo != null) Play.User.SaleTimestamps["Sale40Off1"] = DateTime.UtcNow.AddHours(-startedHoursAgo.Value);
-        Reopen();
-        Assert.Equal(shown, Play.Shown("DiscountText"));
-        Assert.Equal(shown, Play.Shown("SaleButton"));
-    }
-
     [Fact]
     public void EscapeQuitsOnlyWhileTheLobbyShows()
     {

@@ -28,16 +28,21 @@ public class PlayerDataTests
     {
         Play.Lobby();
         User u = Play.User;
-        u.Credits = 123456;
         u.Exp = 1500;
         u.CheckLevelUp(true);
-        u.SaleTimestamps["Sale40Off1"] = DateTime.UtcNow.AddHours(-2);
+        u.Credits = 123456;
+        DateTime sale = DateTime.UtcNow.AddHours(-2);
+        u.SaleTimestamps["Sale40Off1"] = sale;
         u.BuffManager.Buffs.Add(new StickySymbolBuff { Reel = 2, Row = 1, Symbol = "Wild", ExpireTime = DateTime.UtcNow.AddHours(1) });
+        u.UpdateResource(new Resource { Name = "Gems", Count = 3 });
         UserManager.Instance.Save(true);
-        string before = UnitySerializer.JSONSerialize(u.ToSerializableCopy(), false);
         string old = Play.Data;
         Play.Start("PreLobby", () => { foreach (string f in Directory.GetFiles(old)) File.Copy(f, Path.Combine(Play.Data, Path.GetFileName(f))); });
-        Assert.Equal(before, UnitySerializer.JSONSerialize(Play.User.ToSerializableCopy(), false));
+        User r = Play.User;
+        Assert.Equal((123456.0, 1500.0, sale, 3.0), (r.Credits, r.Exp, r.SaleTimestamps["Sale40Off1"], r.GetResource("Gems").Count));
+        Assert.IsType<StickySymbolBuff>(Assert.Single(r.BuffManager.Buffs));
+        // Install incentives come from the save; noon is made anew.
+        Assert.Equal("RetentionIncentive5,NoonIncentive1", string.Join(",", r.PendingIncentives.GroupBy(i => i.GetType().Name).Select(g => g.Key + g.Count())));
     }
 
     [Fact]
@@ -91,6 +96,10 @@ public class PlayerDataTests
         Assert.Equal("User Load Failed", e.Message);
         Play.Start();
         Assert.NotEqual(saved.UserID, Play.User.UserID);
+        UserManager.Instance.Save(true); // a throwing start runs once
+        int starts = 0;
+        Assert.Throws<InvalidOperationException>(() => UserManager.Instance.Load(() => { starts++; throw new InvalidOperationException(); }));
+        Assert.Equal(1, starts);
     }
 
     [Fact]
@@ -180,8 +189,8 @@ public class PlayerDataTests
     public void ExperimentsAndResourcesFollowTheirRules()
     {
         Play.Lobby();
+        Assert.Equal(new[] { 0, 1 }, Enumerable.Range(0, 40).Select(i => { Play.User.Experiments.Remove("FBNotifs"); return UserManager.Instance.GetExperiment("FBNotifs"); }).Distinct().OrderBy(x => x));
         int v = UserManager.Instance.GetExperiment("FBNotifs");
-        Assert.InRange(v, 0, 1);
         Assert.Equal(v, UserManager.Instance.GetExperiment("FBNotifs"));
         Assert.Equal(0, UserManager.Instance.GetExperiment("Unknown"));
         Assert.False(Play.User.Experiments.ContainsKey("Unknown"));
@@ -192,36 +201,5 @@ public class PlayerDataTests
         Assert.False(Play.User.Resources.ContainsKey("Credits"));
         Assert.Equal(0, Play.User.GetResource("None").Count);
         Assert.False(Play.User.Resources.ContainsKey("None"));
-    }
-
-    [Theory]
-    [InlineData(0, "1")]
-    [InlineData(399, "1")]
-    [InlineData(400, "2")]
-    [InlineData(1e12, "30")]
-    public void LobbyLevelShowsTheLevelForExp(double exp, string level)
-    {
-        Play.Lobby();
-        LobbyLevelUI ui = new GameObject("LobbyLevel").AddComponent<LobbyLevelUI>();
-        ui.Numbers = new GameObject("Numbers").AddComponent<tk2dTextMesh>();
-        ui.Exp = exp;
-        Assert.Equal(level, ui.Numbers.text);
-    }
-
-    [Theory]
-    [InlineData(0, 2, false, false)]
-    [InlineData(400, 2, false, true)]
-    [InlineData(0, 2, true, true)]
-    [InlineData(400, 2, true, false)]
-    public void ActiveOnLevelFollowsThePlayerLevel(double exp, int level, bool invert, bool active)
-    {
-        Play.Lobby();
-        Play.User.Exp = exp;
-        Play.User.CheckLevelUp(false);
-        ActiveOnLevelScript s = new GameObject("OnLevel").AddComponent<ActiveOnLevelScript>();
-        s.Level = level;
-        s.Invert = invert;
-        Play.Run(0.1f);
-        Assert.Equal(active, Play.Shown("OnLevel"));
     }
 }

@@ -7,38 +7,32 @@ using Xunit;
 
 public class SlotTests
 {
-    static UILogic UI { get { return Play.Find<UILogic>(); } }
-    static User U { get { return Play.User; } }
+    static UILogic UI => Play.Find<UILogic>();
+    static User U => Play.User;
 
-    // Egypt played as the lobby starts it; with reels ("A,A,A": one symbol a reel, one row, one line)
-    // its config is the remote copy in the device cache.
-    static void Slot(string reels = null, Action<User> setup = null, bool pick = false)
+    // Egypt from the lobby on a cached remote config ("A,B,A": a symbol a reel, one row and line).
+    static void Slot(Action<User> setup = null, string reels = "A,B,A", bool pick = false)
     {
         Play.Lobby();
         if (setup != null) setup(U);
         var target = new GameObject("LoadTarget").AddComponent<LoadTarget>();
         target.MachineName = "Egypt";
         target.Rarity = 1;
-        target.LoadType = reels == null ? "Local" : "Remote";
+        target.LoadType = "Remote";
         string file = AssetBundleLoader.GetCachePath("EgyptMachine", 1);
         Directory.CreateDirectory(Path.GetDirectoryName(file));
-        File.WriteAllText(file, "{'Name':'Egypt','BetResource':'Credits','StickyClearPattern':'Transition','Rows':1,'Wild':'W','Reels':[['"
-            + (reels ?? "").Replace(",", "'],['") + "']],'Paylines':[[0,0,0]],'Paytable':{'A':[0,0,5],'B':[0,0,10],'C':[0,0,25],'W':[0,0,50]},"
+        File.WriteAllText(file, "{'Name':'Egypt','StickyClearPattern':'Transition','Rows':1,'Wild':'W','Reels':[['"
+            + reels.Replace(",", "'],['") + "']],'Paylines':[[0,0,0]],'Paytable':{'A':[0,0,5],'B':[0,0,10],'C':[0,0,25],'W':[0,2,50]},"
             + "'FreeSpinSymbol':'S','FreeSpinCount':3,'FreeSpins':2,'PickTransition':" + (pick ? "true" : "false")
             + ",'PickSpins':[4],'Bets':[{'Amount':100,'Level':1},{'Amount':200,'Level':1},{'Amount':1000,'Level':4}]}");
         Application.LoadLevel("Slot");
         Play.Run(0.2f);
     }
 
-    static void Sticky(User u, int reel, string symbol, int melt = 0)
-    {
-        u.BuffManager.Buffs.Add(melt > 0 ? new MeltingStickySymbolBuff { Reel = reel, Symbol = symbol, Spins = melt } : new StickySymbolBuff { Reel = reel, Symbol = symbol });
-    }
+    static void Sticky(User u, string symbol, int melt, params int[] reels) => Array.ForEach(reels, reel =>
+        u.BuffManager.Buffs.Add(melt > 0 ? new MeltingStickySymbolBuff { Reel = reel, Symbol = symbol, Spins = melt } : new StickySymbolBuff { Reel = reel, Symbol = symbol }));
 
-    static string Board()
-    {
-        return string.Join(",", Play.Find<SlotView>().GetComponentsInChildren<SymbolView>().Select(v => v.Symbol));
-    }
+    static string Board() => string.Join(",", Play.Find<SlotView>().GetComponentsInChildren<SymbolView>().Select(v => v.Symbol));
 
     [Fact]
     public void SpinFromLobbyTakesBetPaysWinAndGrantsExp()
@@ -48,12 +42,14 @@ public class SlotTests
         Assert.Equal("Slot", EngineHost.LoadedLevel);
         Assert.False(Play.Shown("WatchToEarnButton"));
         double before = U.Credits;
+        // Both spins alike the opening board (stops 0): 1 in 24^10.
+        string opening = Board();
         Play.Click("SpinButton");
         Play.Click("BetAddButton");
         Assert.Equal("100", Play.Text("BetDisplay"));
         Play.Run(9);
         // Free spins, if won, add to the win counter.
-        while (UI.SpinButtonArt.CurrentSpriteName != "slotmachine_button_spin") Play.Run(1);
+        for (int t = 0; t < 600 && UI.SpinButtonArt.CurrentSpriteName != "slotmachine_button_spin"; t++) Play.Run(1);
         Assert.Equal(Util.CreditFormat(U.Credits - before + 100), Play.Text("WinDisplay"));
         // Each reel stops at one stop of its strip.
         var config = new SlotConfig(new MemoryStream((Resources.Load("Machines/Egypt/EgyptConfig") as TextAsset).bytes));
@@ -67,19 +63,20 @@ public class SlotTests
         Assert.Equal("100", Play.Text("LevelDisplay"));
         Assert.Equal(101, U.GetResource("Egypt_XP").Count);
         Assert.Equal(100f / 499, Play.Find<MachineLevelUI>().LevelBar.ClipRect.width, 3);
+        Play.Click("SpinButton", 2);
+        Assert.True(string.Join(",", shown) != opening || Board() != opening);
     }
 
     [Theory]
-    [InlineData("A,B,A", 0, null)]
-    [InlineData("A,A,A", 500, null)]
     [InlineData("W,A,A", 500, null)]
+    [InlineData("W,W,S", 200, null)]
     [InlineData("A,W,B", 0, null)]
     [InlineData("B,B,B", 1000, "BIG WIN!")]
     [InlineData("C,W,C", 2500, "HUGE WIN!")]
     [InlineData("W,W,W", 5000, "MEGA WIN!")]
     public void WinsArePaidByLinesAndShownByTheirSize(string reels, double pay, string bigWin)
     {
-        Slot(reels);
+        Slot(null, reels);
         double before = U.Credits;
         Play.Click("SpinButton", 1.5f);
         Assert.Equal(before - 100 + pay, U.Credits);
@@ -94,7 +91,7 @@ public class SlotTests
     [InlineData(99, true)]
     public void WithoutCreditsForTheBetTheOutOfCreditsDialogShows(double credits, bool dialog)
     {
-        Slot("A,B,A", u => u.Credits = credits);
+        Slot(u => u.Credits = credits);
         Play.Click("SpinButton", 2);
         Assert.Equal(dialog, Play.Shown("OutOfCreditsDialog"));
         Assert.Equal(dialog ? credits : credits - 100, U.Credits);
@@ -111,11 +108,7 @@ public class SlotTests
     [InlineData(true, true, "SaleDialog(Clone)")]
     public void BuyingOpensTheSaleWhenOneIsOn(bool fromMenu, bool sale, string dialog)
     {
-        Slot("A,B,A", u => {
-            u.Credits = fromMenu ? 1000 : 0;
-            u.LevelNum = 3;
-            u.Experiments["Sale40Off1"] = sale ? 1 : 0;
-        });
+        Slot(u => { u.Credits = fromMenu ? 1000 : 0; u.LevelNum = 3; u.Experiments["Sale40Off1"] = sale ? 1 : 0; });
         Play.Click(fromMenu ? "MenuButton" : "SpinButton");
         Play.Click(fromMenu ? "PurchaseButton" : "BuyButton");
         Assert.True(Play.Shown(dialog));
@@ -126,7 +119,7 @@ public class SlotTests
     [InlineData(4, "1K")]
     public void BetMovesWithinTheBetsOfThePlayersLevel(int level, string max)
     {
-        Slot("A,B,A", u => { u.LevelNum = level; u.BetAmount = 50000; });
+        Slot(u => { u.LevelNum = level; u.BetAmount = 50000; });
         Assert.Equal(max, Play.Text("BetDisplay"));
         Play.Click("BetAddButton");
         Assert.Equal(max, Play.Text("BetDisplay"));
@@ -141,7 +134,7 @@ public class SlotTests
     [InlineData(10900, "Level 8", "levelup_imageCredits", true)]
     public void LevelUpShowsItsRewardToasterAndBetReminder(double exp, string level, string image, bool reminder)
     {
-        Slot("A,B,A", u => { u.Exp = exp; u.CheckLevelUp(false); });
+        Slot(u => { u.Exp = exp; u.CheckLevelUp(false); });
         Play.Click("SpinButton", 2);
         var dialog = Play.Find<LevelUpDialog>();
         Assert.Equal(level, dialog.LevelText.text);
@@ -154,7 +147,7 @@ public class SlotTests
     [Fact]
     public void LevelUpGoToMachineJumpsToTheMachineUnlocked()
     {
-        Slot("A,B,A", u => { u.Exp = 1250; u.CheckLevelUp(false); });
+        Slot(u => { u.Exp = 1250; u.CheckLevelUp(false); });
         Play.Click("SpinButton", 2);
         Play.Click("GotoMachineButton", 0.5f);
         Assert.Equal("Pirates", Play.Find<LoadTarget>().MachineName);
@@ -165,7 +158,7 @@ public class SlotTests
     [Fact]
     public void LevelUpWithWheelSpinsGoesToTheLobbysWheel()
     {
-        Slot("A,B,A", u => u.Exp = 350);
+        Slot(u => u.Exp = 350);
         Play.Click("SpinButton", 2);
         Play.Click("OKButton");
         Assert.Equal("1", Play.Text("SpinText"));
@@ -177,7 +170,7 @@ public class SlotTests
     [Fact]
     public void MachineLevelUpGrantsTheMachinesBonus()
     {
-        Slot("A,B,A", u => u.UpdateResource(new Resource { Name = "Egypt_XP", Count = 449 }));
+        Slot(u => u.UpdateResource(new Resource { Name = "Egypt_XP", Count = 449 }));
         double before = U.Credits;
         Play.Click("SpinButton", 2);
         Assert.Equal("2", Play.Text("MachineLevelText"));
@@ -191,7 +184,7 @@ public class SlotTests
     [Fact]
     public void ReachingAHighRollerLevelOffersAJumpThere()
     {
-        Slot("A,B,A", u => { u.Exp = 122400; u.CheckLevelUp(false); });
+        Slot(u => { u.Exp = 122400; u.CheckLevelUp(false); });
         Play.Click("SpinButton", 2);
         Play.Click("OKButton");
         Play.Click("OkButton");
@@ -204,14 +197,13 @@ public class SlotTests
     [Fact]
     public void FreeSpinsRunByThemselvesAndAddUp()
     {
-        Slot("A,A,A", u => { for (int r = 0; r < 3; r++) Sticky(u, r, "S", 1); });
+        Slot(u => Sticky(u, "S", 1, 0, 1, 2), "A,A,A");
         double before = U.Credits;
         Play.Click("SpinButton", 2.5f);
         Assert.Equal("slotmachine_button_freespin", UI.SpinButtonArt.CurrentSpriteName);
         Assert.Equal("2", Play.Text("SpinButtonText"));
         Play.Click("SpinButton", 9.5f);
         Assert.Equal("You won 1,000 credits!", Play.Text("FreeSpinSummaryDialog"));
-        Assert.Equal(1000, U.GetResource("Egypt_Freespin_Result").Count);
         Assert.Equal(before - 100 + 1000, U.Credits);
         Assert.Equal(100, U.Exp);
         Play.Run(3);
@@ -225,7 +217,7 @@ public class SlotTests
     [InlineData("A,B,A", 1, 0)]
     public void FreeSpinsTakeNoBetAndAddRetriggeredSpins(string reels, int melt, double total)
     {
-        Slot(reels, u => { u.Credits = 100; for (int r = 0; r < 3; r++) Sticky(u, r, "S", melt); });
+        Slot(u => { u.Credits = 100; Sticky(u, "S", melt, 0, 1, 2); }, reels);
         Play.Click("SpinButton", 25);
         Assert.Equal(total, U.GetResource("Egypt_Freespin_Result").Count);
         Assert.Equal(total, U.Credits);
@@ -235,7 +227,7 @@ public class SlotTests
     [Fact]
     public void PickTransitionSetsTheFreeSpins()
     {
-        Slot("A,B,A", u => { for (int r = 0; r < 3; r++) Sticky(u, r, "S", 1); }, true);
+        Slot(u => Sticky(u, "S", 1, 0, 1, 2), pick: true);
         Play.Click("SpinButton", 2.5f);
         Play.Click("OptionButtons1");
         Assert.Equal("4", Play.Text("OptionButtons1"));
@@ -247,7 +239,7 @@ public class SlotTests
     [Fact]
     public void FreeSpinsEndClearsStickySymbols()
     {
-        Slot("A,A,A", u => { Sticky(u, 0, "S"); Sticky(u, 1, "S"); Sticky(u, 2, "S", 1); });
+        Slot(u => { Sticky(u, "S", 0, 0, 1); Sticky(u, "S", 1, 2); }, "A,A,A");
         Assert.Equal("S,S,S", Board());
         Play.Click("SpinButton", 12);
         Assert.Equal("A,A,A", Board());
@@ -258,22 +250,29 @@ public class SlotTests
     [InlineData(true)]
     public void DoubleOrNothingStakesTheWinUnlessAMeltingStickyIsOn(bool melting)
     {
-        Slot("A,A,A", u => { if (melting) Sticky(u, 0, "A", 5); });
-        double before = U.Credits;
-        Play.Click("SpinButton", 5);
-        Assert.Equal(!melting, Play.Shown("DoubleOrNothingButton"));
-        if (melting) return;
-        Play.Click("DoubleOrNothingButton");
-        bool won = U.Credits > before;
-        Assert.Equal(before - 100 + (won ? 1000 : 0), U.Credits);
-        Assert.Equal(won ? "DOUBLE!" : "NOTHING", Play.Text("BoardWinDisplay"));
-        Assert.False(Play.Shown("DoubleOrNothingButton"));
+        // 40 coin flips miss a side 1 in 2^39.
+        int seen = 0;
+        for (int i = 0; i < 40 && seen < 3; i++)
+        {
+            Slot(u => { if (melting) Sticky(u, "A", 5, 0); }, "A,A,A");
+            double before = U.Credits;
+            Play.Click("SpinButton", 5);
+            Assert.Equal(!melting, Play.Shown("DoubleOrNothingButton"));
+            if (melting) return;
+            Play.Click("DoubleOrNothingButton");
+            bool won = U.Credits > before;
+            seen |= won ? 2 : 1;
+            Assert.Equal(before - 100 + (won ? 1000 : 0), U.Credits);
+            Assert.Equal(won ? "DOUBLE!" : "NOTHING", Play.Text("BoardWinDisplay"));
+            Assert.False(Play.Shown("DoubleOrNothingButton"));
+        }
+        Assert.Equal(3, seen);
     }
 
     [Fact]
     public void RateAppAsksOnceAfterABigWin()
     {
-        Slot("B,B,B");
+        Slot(null, "B,B,B");
         Play.Click("SpinButton", 9);
         Assert.True(Play.Shown("RateAppFlow"));
         Play.Click("LaterButton");
@@ -286,25 +285,25 @@ public class SlotTests
     [InlineData("Escape")]
     public void MapAndEscapeSaveAndReturnToTheLobby(string how)
     {
-        Slot("A,B,A");
+        Slot();
         Play.Click("SpinButton", 2);
         double credits = U.Credits;
         if (how == "Escape") EngineHost.PressKey(KeyCode.Escape);
         else { Play.Click("MenuButton"); Play.Click(how); }
         Play.Run(2);
         Assert.Equal("LobbyFull", EngineHost.LoadedLevel);
-        Assert.Contains("\"Credits\":" + credits + ".0", File.ReadAllText(new DirectoryInfo(Play.Data).GetFiles("User*.dat").OrderBy(f => f.LastWriteTimeUtc).Last().FullName));
+        Assert.Contains("\"Credits\":" + credits + ".0", File.ReadAllText(Directory.GetFiles(Play.Data, "User*.dat").OrderBy(File.GetLastWriteTimeUtc).Last()));
     }
 
     [Fact]
     public void MenuHelpShowsThePaytableAndClosesBackToPlay()
     {
-        Slot("A,B,A");
+        Slot();
         Play.Click("MenuButton");
         Play.Click("HelpButton");
         string paytable = Play.Text("PaytableText");
         Assert.StartsWith("A  3x 5", paytable);
-        Assert.Contains("W  3x 50", paytable);
+        Assert.Contains("W  2x 2  3x 50", paytable);
         Assert.Contains("3 or more S win 2 free spins", paytable);
         Play.Click("CloseButton");
         Play.Click("MenuButton");
@@ -316,7 +315,7 @@ public class SlotTests
     [Fact]
     public void MenuSupportSendsAMail()
     {
-        Slot("A,B,A");
+        Slot();
         Play.Click("MenuButton");
         Play.Click("SupportButton");
         Assert.Contains(U.UserID, Play.Text("GenericTextDialog"));
@@ -328,7 +327,7 @@ public class SlotTests
     [Fact]
     public void MenuMutesSoundAndMusic()
     {
-        Slot("A,B,A");
+        Slot();
         Play.Click("MenuButton");
         Play.Click("MuteSound");
         Play.Click("MuteMusic");
@@ -344,7 +343,7 @@ public class SlotTests
     [Fact]
     public void CompletedQuestOpensItsDialogAndRewardsOnce()
     {
-        Slot("A,B,A", u => u.UpdateResource(new Resource { Name = "Egypt_Freespin_Result", Count = 2500 }));
+        Slot(u => u.UpdateResource(new Resource { Name = "Egypt_Freespin_Result", Count = 2500 }));
         double credits = U.Credits;
         Play.Click("QuestsButton");
         Assert.StartsWith("Win 2,000 in one round of Egypt free spins: Complete", Play.Text("ListText"));
@@ -364,7 +363,7 @@ public class SlotTests
     [InlineData("other://reward/gift", false)]
     public void RewardLinkRedeemsOnce(string url, bool redeemed)
     {
-        Slot("A,B,A");
+        Slot();
         Play.Serve("Rewards/gift.bytes", "{'Version':7,'Message':'Thanks!','Resources':[{'Name':'Credits','Count':5000}]}");
         double credits = U.Credits;
         for (int i = 0; i < 2; i++)

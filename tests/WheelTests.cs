@@ -127,14 +127,17 @@ public class WheelTests
         List<WheelReward> rewards = new List<WheelReward> { new WheelReward { RewardType = WheelRewardType.XP, Weight = 1000 },
             new WheelReward { RewardType = WheelRewardType.FreeSpin, Weight = 1000 }, new WheelReward { RewardType = WheelRewardType.BonusGame },
             new WheelReward { RewardType = WheelRewardType.Charity, Weight = 1 } };
-        LobbyWheelMachine m = new LobbyWheelMachine(rewards, GameConfig.Instance.WheelRewardPayouts, Play.User.LastBundleConfig.Bundles, Play.User);
+        Func<List<WheelReward>, LobbyWheelMachine> make = r => new LobbyWheelMachine(r, GameConfig.Instance.WheelRewardPayouts, Play.User.LastBundleConfig.Bundles, Play.User);
+        LobbyWheelMachine m = make(rewards);
         for (int i = 0; i < 30; i++) Assert.Equal(WheelRewardType.Charity, m.Spin().WheelReward.RewardType);
         Assert.Null(m.Spin());
         Assert.Equal(0, m.NumberOfSpins);
         Assert.Equal(40000 + 30 * 2500, Play.User.Credits);
-        Play.User.UpdateResource(new Resource { Name = LobbyWheelMachine.SpinAmountKey, Count = 1 });
-        Assert.Null(new LobbyWheelMachine(rewards.Take(3).ToList(), GameConfig.Instance.WheelRewardPayouts, Play.User.LastBundleConfig.Bundles, Play.User).Spin());
-        Assert.Equal(1, m.NumberOfSpins);
+        Play.User.UpdateResource(new Resource { Name = LobbyWheelMachine.SpinAmountKey, Count = 400 });
+        Assert.Null(make(rewards.Take(3).ToList()).Spin());
+        rewards[2] = new WheelReward { RewardType = WheelRewardType.Jackpot, Weight = 3 };
+        m = make(rewards); // 400 spins: Jackpot 3 to Charity 1
+        Assert.InRange(Enumerable.Range(0, 400).Count(i => m.Spin().WheelReward.RewardType == WheelRewardType.Charity), 40, 160);
     }
 
     [Fact]

@@ -9,7 +9,6 @@ namespace UnityEngine
     public enum TransparencySortMode
     {
         Default,
-        Perspective,
         Orthographic
     }
 }
