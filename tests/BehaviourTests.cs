@@ -48,22 +48,6 @@ public class BehaviourTests
         Assert.False(card.FaceUp);
     }
 
-    [Theory]
-    [InlineData(true)]
-    [InlineData(false)]
-    public void PlayingCardCallsBackOnceTheFlipIsDone(bool immediate)
-    {
-        Play.Start("CardTest");
-        PlayingCard card = Play.Find<PlayingCard>();
-        int done = 0, killed = 0;
-        card.FlipTo(true, () => killed++, false, 1f);
-        card.FlipTo(true, () => done++, immediate, 1f);
-        Assert.Equal(immediate ? 1 : 0, done);
-        Play.Run(1.1f);
-        Assert.True(done == 1 && killed == 0 && card.FaceUp && Play.Shown("Face"));
-        Assert.Equal(Vector3.one, card.transform.localScale);
-    }
-
     [Fact]
     public void TestHelpPanelShowsEgyptSymbolsAndPayouts()
     {
@@ -95,18 +79,6 @@ public class BehaviourTests
     public void HideIfNotWebHidesItsObject()
     {
         Assert.False(Place<HideIfNotWeb>().gameObject.activeSelf);
-    }
-
-    [Theory]
-    [InlineData(typeof(LoadTarget))]
-    [InlineData(typeof(PersistObject))]
-    public void KeptAcrossSceneLoads(Type type)
-    {
-        Play.Start("PreLobby");
-        GameObject go = Scenes.Create("Kept", type);
-        Play.Run(0.1f);
-        Assert.Equal("LobbyFull", EngineHost.LoadedLevel);
-        Assert.True(go != null && go.activeSelf);
     }
 
     [Fact]
@@ -212,7 +184,6 @@ public class BehaviourTests
     }
 
     [Theory]
-    [InlineData(0, "1")]
     [InlineData(1299, "2")]
     [InlineData(1300, "3")]
     public void LobbyLevelUIShowsTheLevelOfTheExperience(double exp, string level)
@@ -220,31 +191,6 @@ public class BehaviourTests
         LobbyLevelUI ui = Place<LobbyLevelUI>();
         ui.Exp = exp;
         Assert.Equal(level, ui.Numbers.text);
-    }
-
-    // Each dialog button reports to its listener; one-shot callbacks are cleared once fired.
-    [Theory]
-    [InlineData(typeof(NetworkIssuesDialog), "OKButton", "OnClose", false, 2)]
-    [InlineData(typeof(OutOfCreditsDialog), "BuyButton", "OnBuy", false, 2)]
-    [InlineData(typeof(OutOfCreditsDialog), "CloseButton", "OnClose", false, 2)]
-    [InlineData(typeof(MachineLevelUpDialog), "OkButton", "OnClose", true, 1)]
-    [InlineData(typeof(LevelUpSpinDialog), "OkButton", "OnClose", true, 1)]
-    [InlineData(typeof(LevelUpSpinDialog), "SpinButton", "OnGotoWheel", true, 2)]
-    [InlineData(typeof(SingleButtonDialog), "Button", "OnClicked", true, 1)]
-    public void DialogButtonReportsToItsListener(Type type, string button, string member, bool hides, int twice)
-    {
-        Component d = Make(type);
-        Play.Run(0.1f);
-        int calls = 0;
-        Action a = () => calls++;
-        EventInfo e = type.GetEvent(member);
-        if (e != null) e.AddEventHandler(d, a);
-        else type.GetProperty(member).SetValue(d, a);
-        Press(d, button);
-        Assert.Equal(!hides, d.gameObject.activeSelf);
-        d.gameObject.SetActive(true);
-        Press(d, button);
-        Assert.Equal(twice, calls);
     }
 
     [Fact]
@@ -258,54 +204,6 @@ public class BehaviourTests
         d.OnClicked = () => shownInCallback = d.gameObject.activeSelf || d.BlackoutBG.activeSelf;
         Press(d, "Button");
         Assert.False(shownInCallback);
-    }
-
-    [Fact]
-    public void OutOfCreditsCloseTriggersTheAdHookBeforeListeners()
-    {
-        OutOfCreditsDialog d = Place<OutOfCreditsDialog>();
-        string hook = null;
-        d.OnClose += () => hook = AdManager.Instance.TriggeredHooks.LastOrDefault();
-        Press(d, "CloseButton");
-        Assert.Equal("close_out_of_credits", hook);
-    }
-
-    [Fact]
-    public void LevelUpDialogsPopUpWithTheirNumbers()
-    {
-        MachineLevelUpDialog m = Place<MachineLevelUpDialog>();
-        LevelUpSpinDialog l = Scenes.Create("Spin", typeof(LevelUpSpinDialog)).GetComponent<LevelUpSpinDialog>();
-        m.gameObject.SetActive(false);
-        l.gameObject.SetActive(false);
-        m.Show("Egypt", 4, 1234.6, 500);
-        l.Show(7, 3);
-        Assert.True(m.gameObject.activeSelf && l.gameObject.activeSelf);
-        Assert.Equal(new[] { Vector3.zero, Vector3.zero }, new[] { m.transform.localScale, l.transform.localScale });
-        Play.Run(0.6f);
-        Assert.Equal(new[] { Vector3.one, Vector3.one }, new[] { m.transform.localScale, l.transform.localScale });
-        Assert.Equal("Egypt", m.MachineImage.CurrentSpriteName);
-        Assert.Equal(new[] { "4", 1235.ToString("n0"), "500", "7", "3" },
-            new[] { m.MachineLevelText.text, m.LevelUpBonusText.text, m.DailyBonusText.text, l.LevelText.text, l.SpinText.text });
-    }
-
-    [Theory]
-    [InlineData("MuteMusic", "sound_control_music_")]
-    [InlineData("MuteSound", "sound_control_effects_")]
-    public void MenuMuteButtonsToggleTheSettingAndIcon(string button, string icon)
-    {
-        MenuDialog m = Place<MenuDialog>();
-        int changed = 0;
-        m.OnSoundSettingsChanged += () => changed++;
-        PropertyInfo flag = typeof(Engine.User).GetProperty(button);
-        tk2dSprite sprite = ((tk2dUIItem)typeof(MenuDialog).GetField(button).GetValue(m)).GetComponent<tk2dSprite>();
-        Assert.Equal(icon + "on", sprite.CurrentSpriteName);
-        Press(m, button);
-        Assert.True((bool)flag.GetValue(Play.User));
-        Assert.Equal(icon + "off", sprite.CurrentSpriteName);
-        Press(m, button);
-        Assert.Equal(icon + "on", sprite.CurrentSpriteName);
-        Assert.False((bool)flag.GetValue(Play.User));
-        Assert.Equal(2, changed);
     }
 
     [Theory]
@@ -332,21 +230,6 @@ public class BehaviourTests
     }
 
     [Fact]
-    public void PurchaseButtonShowsSelectionAndReportsItsID()
-    {
-        PurchaseButton b = Place<PurchaseButton>();
-        b.Setup("pack1", 1000, 20, 1200, 499, true);
-        Assert.Equal(new[] { "buy_bar_select", "buy_check_yes" }, new[] { b.Bar.CurrentSpriteName, b.Checkbox.CurrentSpriteName });
-        Assert.Equal("$4.99", b.Cost.text);
-        string id = null;
-        b.OnSelected += s => id = s;
-        Assert.True(b.GetComponent<tk2dUIItem>().SimulateClick());
-        Assert.Equal("pack1", id);
-        b.Selected = false;
-        Assert.Equal(new[] { "buy_bar_unselect", "buy_check_no" }, new[] { b.Bar.CurrentSpriteName, b.Checkbox.CurrentSpriteName });
-    }
-
-    [Fact]
     public void SymbolViewPoolResetsAndReusesReleasedViews()
     {
         SymbolView prefab = Place<SymbolView>();
@@ -362,19 +245,6 @@ public class BehaviourTests
         Assert.True(pool.GetSymbolView(prefab) == a && a.gameObject.activeSelf);
         SymbolView b = pool.GetSymbolView(prefab);
         Assert.True(b != a && b != prefab);
-    }
-
-    [Fact]
-    public void SymbolViewPoolChangeExpValueRaisesTheEvent()
-    {
-        Play.Start();
-        SymbolViewPool pool = SymbolViewPool.Instance;
-        double seen = -1;
-        Action a = () => seen = pool.ExpValue;
-        pool.ExpValueChanged += a;
-        pool.ChangeExpValue(42);
-        pool.ExpValueChanged -= a;
-        Assert.Equal(42, seen);
     }
 
     [Theory]

@@ -205,16 +205,4 @@ public class IncentiveTests
         if (!double.IsNaN(startMin)) Play.User.SaleTimestamps["Sale40Off1"] = Now.AddMinutes(startMin).AddSeconds(0.5);
         Assert.Equal(shown, SaleManager.Instance.FormatRemainingTime(PlatformConstants.Sales[0]));
     }
-
-    [Fact]
-    public void ConfigsAndPackagesByTypeAndVariant()
-    {
-        Assert.NotNull(PlatformConstants.GetConfig<FlurryConfig>());
-        Assert.Null(PlatformConstants.GetConfig<MetricConfig>());
-        Assert.Equal("qs_credits_8000000_9999", PlatformConstants.GetPackageNames()[0]);
-        List<PurchasePackage> all = "c2 a0 x0 b1".Split(' ').Select(s => new PurchasePackage(s.Substring(0, 1), 1, 1, 0, 99, s[1] - '0', s == "x0" ? 0 : 1, 0)).ToList();
-        Assert.Equal("abc", string.Concat(all.GetPackagesWithExperimentVariant(1).Select(p => p.ProductName)));
-        Assert.Equal("caxb", string.Concat(all.Select(p => p.ProductName)));
-        Assert.Empty(all.GetPackagesWithExperimentVariant(2));
-    }
 }

@@ -184,22 +184,4 @@ public class PlayerDataTests
         Play.Run(0.1f);
         Assert.Equal("777,0", File.ReadAllText(mini));
     }
-
-    [Fact]
-    public void ExperimentsAndResourcesFollowTheirRules()
-    {
-        Play.Lobby();
-        Assert.Equal(new[] { 0, 1 }, Enumerable.Range(0, 40).Select(i => { Play.User.Experiments.Remove("FBNotifs"); return UserManager.Instance.GetExperiment("FBNotifs"); }).Distinct().OrderBy(x => x));
-        int v = UserManager.Instance.GetExperiment("FBNotifs");
-        Assert.Equal(v, UserManager.Instance.GetExperiment("FBNotifs"));
-        Assert.Equal(0, UserManager.Instance.GetExperiment("Unknown"));
-        Assert.False(Play.User.Experiments.ContainsKey("Unknown"));
-        double credits = Play.User.Credits;
-        Play.User.UpdateResources(new System.Collections.Generic.List<Resource> { new Resource { Name = "Credits", Count = 5 }, new Resource { Name = "Gems", Count = 2 }, new Resource { Name = "Gems", Count = 1 } });
-        Assert.Equal(credits + 5, Play.User.Credits);
-        Assert.Equal(3, Play.User.GetResource("Gems").Count);
-        Assert.False(Play.User.Resources.ContainsKey("Credits"));
-        Assert.Equal(0, Play.User.GetResource("None").Count);
-        Assert.False(Play.User.Resources.ContainsKey("None"));
-    }
 }

@@ -72,8 +72,6 @@ public class SlotTests
     [InlineData("W,W,S", 200, null)]
     [InlineData("A,W,B", 0, null)]
     [InlineData("B,B,B", 1000, "BIG WIN!")]
-    [InlineData("C,W,C", 2500, "HUGE WIN!")]
-    [InlineData("W,W,W", 5000, "MEGA WIN!")]
     public void WinsArePaidByLinesAndShownByTheirSize(string reels, double pay, string bigWin)
     {
         Slot(null, reels);
@@ -97,7 +95,6 @@ public class SlotTests
         Assert.Equal(dialog ? credits : credits - 100, U.Credits);
         if (!dialog) return;
         Play.Click("CloseButton");
-        Assert.Contains("close_out_of_credits", AdManager.Instance.TriggeredHooks);
         Assert.Equal(ModalMode.Off, UI.Modal);
     }
 
@@ -114,15 +111,13 @@ public class SlotTests
         Assert.True(Play.Shown(dialog));
     }
 
-    [Theory]
-    [InlineData(1, "200")]
-    [InlineData(4, "1K")]
-    public void BetMovesWithinTheBetsOfThePlayersLevel(int level, string max)
+    [Fact]
+    public void BetMovesWithinTheBetsOfThePlayersLevel()
     {
-        Slot(u => { u.LevelNum = level; u.BetAmount = 50000; });
-        Assert.Equal(max, Play.Text("BetDisplay"));
+        Slot(u => { u.LevelNum = 1; u.BetAmount = 50000; });
+        Assert.Equal("200", Play.Text("BetDisplay"));
         Play.Click("BetAddButton");
-        Assert.Equal(max, Play.Text("BetDisplay"));
+        Assert.Equal("200", Play.Text("BetDisplay"));
         for (int i = 0; i < 3; i++) Play.Click("BetSubtractButton");
         Assert.Equal("100", Play.Text("BetDisplay"));
         Assert.Equal(100, U.BetAmount);

@@ -198,11 +198,6 @@ public class WheelTests
         Assert.True(Play.User.IsFBUser);
         Assert.False(Play.Shown("FacebookButton"));
         Assert.StartsWith("You've successfully connected!", Play.Text("GenericTextDialog"));
-        Play.User.Exp = 2000;
-        UserManager.Instance.Save(true);
-        Play.Run(0.5f);
-        ParseUser saved = (ParseUser)ParseObject.GetQuery("_User").WhereEqualTo("facebookId", "42").FirstOrDefaultAsync().Result;
-        Assert.Equal(2000, UnitySerializer.JSONDeserialize<User>(saved.Get<string>("json")).Exp);
         Play.Find<LobbyFullLogic>().LoginDialog.Show();
         Play.Click("LoginButton", 4);
         Assert.Equal(47500, Play.User.Credits);

@@ -1,4 +1,4 @@
-// Stands in for the UnitySerializer plugin: objects to JSON (Newtonsoft.Json, subclasses kept by type name) and files under DataPath.
+// Stands in for the UnitySerializer plugin: objects to JSON (Newtonsoft.Json, subclasses kept by type name) and files in Application.persistentDataPath.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,8 +12,6 @@ namespace Serialization
 {
     public static class UnitySerializer
     {
-        static string dataPath;
-
         static readonly JsonSerializerSettings settings = new JsonSerializerSettings
         {
             TypeNameHandling = TypeNameHandling.Auto,
@@ -23,13 +21,6 @@ namespace Serialization
         };
 
         public static bool Verbose { get; set; }
-
-        // Folder of the save files; Application.persistentDataPath unless set.
-        public static string DataPath
-        {
-            get { return dataPath ?? Application.persistentDataPath; }
-            set { dataPath = value; }
-        }
 
         public static string JSONSerialize(object obj, bool indented)
         {
@@ -67,7 +58,7 @@ namespace Serialization
             File.Copy(FullPath(from), FullPath(to), true);
         }
 
-        static string FullPath(string fileName) { return Path.Combine(DataPath, fileName); }
+        static string FullPath(string fileName) { return Path.Combine(Application.persistentDataPath, fileName); }
 
         // Saves state: properties with a setter (private ones too) and fields; computed get-only properties are skipped.
         class StateResolver : DefaultContractResolver

@@ -1,10 +1,9 @@
-// Stands in for 2D Toolkit's tk2dTextMesh: keeps its text; Commit (or the next frame) shows it as FormattedText.
+// Stands in for 2D Toolkit's tk2dTextMesh: keeps its text.
 using UnityEngine;
 
 public class tk2dTextMesh : MonoBehaviour
 {
     string pending = "";
-    bool dirty;
 
     public Color color = Color.white;
     public Color color2 = Color.white;
@@ -15,24 +14,9 @@ public class tk2dTextMesh : MonoBehaviour
     public string text
     {
         get { return pending; }
-        set
-        {
-            pending = value ?? "";
-            dirty = true;
-        }
+        set { pending = value ?? ""; }
     }
 
-    // The text the mesh shows.
-    public string FormattedText { get; private set; }
-
-    public void Commit()
-    {
-        FormattedText = pending;
-        dirty = false;
-    }
-
-    void Update()
-    {
-        if (dirty) Commit();
-    }
+    // Rebuilds the mesh; there is no mesh to draw here.
+    public void Commit() { }
 }

@@ -4,13 +4,12 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public float duration = 5f;
-        public bool playOnAwake = true;
         bool awake, playing;
         float started;
 
         internal override void Enable()
         {
-            if (!awake && playOnAwake) Play();
+            if (!awake) Play();
             awake = true;
         }
 

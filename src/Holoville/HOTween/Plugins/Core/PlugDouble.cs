@@ -1,11 +1,11 @@
-// Stands in for the game's own HOTween plugin PlugDouble, which tweens a double member.
+// The game's own HOTween plugin: tweens a double member.
 namespace Holoville.HOTween.Plugins.Core
 {
     public class PlugDouble : ABSTweenPlugin
     {
         public PlugDouble(double endValue) : base(endValue) { }
 
-        protected internal override object Evaluate(object from, object to, float t)
+        protected override object Evaluate(object from, object to, float t)
         {
             return (double)from * (1.0 - t) + (double)to * t;
         }
