@@ -26,6 +26,18 @@ public static class Scenes
         { "TestHelpPanel", new[] { typeof(TestHelpPanel) } },
     };
 
+    // Behaviours the saved scenes hold besides the roots, by object: the root (""), a child of it, or an object
+    // at the top of the scene ("/Name"); with their inspector values ("Field=value": a number, a ticked box, or
+    // the path of an object from the root's fields, e.g. "LobbyCardPrefab.CardSprite").
+    static readonly Dictionary<string, (string Object, Type Behaviour, string Values)[]> Placed = new Dictionary<string, (string, Type, string)[]>
+    {
+        { "PreLobby", new[] { ("/Parse", typeof(DynamicParseInitializeBehaviour), ""), ("/Parse", typeof(PersistObject), "") } },
+        { "LobbyLoader", new[] { ("LoadingPanel", typeof(LoadingPanelEntry), "") } },
+        { "LobbyFull", new[] { ("", typeof(LobbyVFXScript), ""), ("", typeof(SpawnVFXScript), ""), ("", typeof(PlayAudioScript), ""),
+            ("", typeof(TextureLoadManager), "ManagedSprites=LobbyCardPrefab.CardSprite"), ("WebOnly", typeof(HideIfNotWeb), ""),
+            ("FromLevel5", typeof(ActiveOnLevelScript), "Level=5"), ("BelowLevel5", typeof(ActiveOnLevelScript), "Level=5 Invert=true") } },
+    };
+
     // Fields the game's code fills itself.
     static readonly string[] CodeSet = { "Lobby", "SaleDialogInstance" };
 
@@ -99,8 +111,45 @@ public static class Scenes
                 item.OnClick += (Action)Delegate.CreateDelegate(typeof(Action), c, join[1]);
             }
         }
+        List<GameObject> top = new List<GameObject>();
+        (string Object, Type Behaviour, string Values)[] placed;
+        if (Placed.TryGetValue(name, out placed))
+            foreach (var p in placed) Place(root, p.Object, p.Behaviour, p.Values, top);
         root.SetActive(true);
+        foreach (GameObject go in top) go.SetActive(true);
         return root;
+    }
+
+    static void Place(GameObject root, string name, Type behaviour, string values, List<GameObject> top)
+    {
+        GameObject go = name == "" ? root : top.Concat(root.transform.Cast<Transform>().Select(t => t.gameObject)).FirstOrDefault(g => "/" + g.name == name || g.name == name);
+        if (go == null && name.StartsWith("/"))
+        {
+            go = new GameObject(name.Substring(1));
+            go.SetActive(false);
+            top.Add(go);
+        }
+        else if (go == null) go = Child(name, root, false);
+        Component c = go.AddComponent(behaviour);
+        foreach (string[] v in values.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(v => v.Split('=')))
+        {
+            FieldInfo f = behaviour.GetField(v[0]);
+            object value = v[1];
+            if (v[1].Contains('.'))
+            {
+                string[] path = v[1].Split('.');
+                value = root.GetComponents<Component>().First(x => x.GetType().GetField(path[0]) != null);
+                foreach (string field in path) value = value.GetType().GetField(field).GetValue(value);
+            }
+            if (f.FieldType.IsArray)
+            {
+                Array a = Array.CreateInstance(f.FieldType.GetElementType(), 1);
+                a.SetValue(value, 0);
+                value = a;
+            }
+            f.SetValue(c, value is string ? Convert.ChangeType(value, f.FieldType) : value);
+        }
+        Fill(c, go, new List<object>());
     }
 
     static void Fill(object owner, GameObject go, List<object> path)
@@ -150,7 +199,8 @@ public static class Scenes
             Fill(plain, go, path);
             return plain;
         }
-        if (t == typeof(AudioClip)) return new AudioClip(name, 0f);
+        // Sounds: blank clips of a few seconds.
+        if (t == typeof(AudioClip)) return new AudioClip(name, 5f);
         if (Assets.Contains(t))
         {
             string key = t.Name + name;
