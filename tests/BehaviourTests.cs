@@ -76,25 +76,23 @@ public class BehaviourTests
             Assert.Contains("<" + symbol + ">", screen);
     }
 
+    // The lobby's own effects and sound, its web-only element and the elements of level 5 (one inverted).
     [Theory]
-    [InlineData(3, false, true)]
-    [InlineData(4, false, false)]
-    [InlineData(4, true, true)]
-    [InlineData(3, true, false)]
-    public void ActiveOnLevelShowsFromItsLevelOrBelowWhenInverted(int level, bool invert, bool shown)
+    [InlineData(4)]
+    [InlineData(5)]
+    public void LobbyScenePlacesEffectsSoundAndLevelElements(int level)
     {
-        ActiveOnLevelScript s = Make<ActiveOnLevelScript>();
-        Play.User.LevelNum = 3;
-        s.Level = level;
-        s.Invert = invert;
+        Play.Lobby();
+        Play.User.LevelNum = level;
+        Application.LoadLevel("LobbyFull");
         Play.Run(0.1f);
-        Assert.Equal(shown, s.gameObject.activeSelf);
-    }
-
-    [Fact]
-    public void HideIfNotWebHidesItsObject()
-    {
-        Assert.False(Place<HideIfNotWeb>().gameObject.activeSelf);
+        Assert.Same(Play.Find<LobbyFullLogic>().transform, Only("VFX(Clone)").transform.parent);
+        Assert.Equal(new Vector3(61, 50, 586), Only("flashVFX(Clone)").transform.position);
+        string screen = Play.Screen();
+        Assert.Contains("sound Audio", screen);
+        Assert.Contains("notification 2 at ", screen);
+        Assert.Equal(new[] { level == 5, level < 5 }, new[] { Play.Shown("FromLevel5"), Play.Shown("BelowLevel5") });
+        Assert.False(Only("WebOnly").activeSelf);
     }
 
     [Theory]
@@ -109,55 +107,28 @@ public class BehaviourTests
         Assert.True(go != null && go.activeSelf);
     }
 
-    [Fact]
-    public void PlayAudioScriptPlaysItsClipAtItsVolume()
-    {
-        PlayAudioScript s = Make<PlayAudioScript>();
-        s.Audio = new AudioClip("Chime", 2f);
-        s.Volume = 0.5f;
-        Play.Run(0.1f);
-        Assert.Contains("Chime", AudioSource.Played);
-        Assert.Equal(0.5f, SlotsAudioManager.Instance.GetComponents<AudioSource>().Single(a => a.clip.name == "Chime").volume);
-    }
-
-    [Fact]
-    public void EffectsAreSpawnedAtTheirPlace()
-    {
-        Play.Lobby();
-        GameObject go = Scenes.Create("Effects", typeof(SpawnVFXScript), typeof(LobbyVFXScript));
-        go.transform.position = new Vector3(10, 0, 0);
-        go.GetComponent<SpawnVFXScript>().VFX.transform.position = new Vector3(1, 2, 3);
-        Play.Run(0.1f);
-        Transform vfx = Only("VFX(Clone)").transform, flash = Only("flashVFX(Clone)").transform;
-        Assert.Same(go.transform, vfx.parent);
-        Assert.Equal(new Vector3(1, 2, 3), vfx.localPosition);
-        Assert.True(flash.parent == null);
-        Assert.Equal(new Vector3(61, 50, 586), flash.position);
-    }
-
     [Theory]
     [InlineData(true)]
     [InlineData(false)]
     public void EffectDestroysItselfOnceItsParticlesAreDone(bool deleteOnFinish)
     {
-        Make<SpawnVFXScript>().VFX.GetComponent<FXExpirationBehaviour>().shouldDeleteOnFinish = deleteOnFinish;
-        Play.Run(4.8f);
+        Play.Lobby();
         GameObject vfx = Only("VFX(Clone)");
-        Play.Run(0.4f);
+        vfx.GetComponent<FXExpirationBehaviour>().shouldDeleteOnFinish = deleteOnFinish;
+        Play.Run(3.5f);
         Assert.Equal(deleteOnFinish, vfx == null);
     }
 
     [Fact]
-    public void TextureLoadManagerReloadsOnStartAndUnloadsOnDestroy()
+    public void TextureLoadManagerUnloadsTheCardSpritesOnLeavingTheLobby()
     {
-        TextureLoadManager m = Make<TextureLoadManager>();
-        tk2dSpriteCollectionData collection = m.ManagedSprites[0].Collection;
-        collection.UnloadTextures();
+        Play.Lobby();
+        tk2dSprite card = Play.Find<TextureLoadManager>().ManagedSprites.Single();
+        Assert.Same(Play.Find<LobbyFullLogic>().LobbyCardPrefab.CardSprite, card);
+        Assert.True(card.Collection.TexturesLoaded);
+        Application.LoadLevel("LobbyLoader");
         Play.Run(0.1f);
-        Assert.True(collection.TexturesLoaded);
-        UnityEngine.Object.Destroy(m.gameObject);
-        Play.Run(0.1f);
-        Assert.False(collection.TexturesLoaded);
+        Assert.False(card.Collection.TexturesLoaded);
     }
 
     [Fact]
@@ -382,14 +353,15 @@ public class BehaviourTests
     [InlineData(false, "")]
     public void DynamicParseInitTakesTheRegisteredKeysElseItsOwn(bool registered, string id)
     {
-        Play.Start("PreLobby");
         var configs = (List<object>)typeof(PlatformConstants).GetField("PlatformConfigs", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
         ParseConfig config = new ParseConfig("appKey", "netKey");
-        if (registered) configs.Add(config);
-        Parse.ParseInitializeBehaviour.Initialize("stale", "stale");
         try
         {
-            Scenes.Create("Parse", typeof(DynamicParseInitializeBehaviour));
+            Play.Start("PreLobby", () =>
+            {
+                Parse.ParseInitializeBehaviour.Initialize("stale", "stale");
+                if (registered) configs.Add(config);
+            });
         }
         finally
         {

@@ -107,6 +107,7 @@ public class LobbyTests
         });
         Play.Run(1);
         Assert.Equal("Lobby1", EngineHost.LoadedLevel);
+        Assert.Equal("1", Play.Text("Numbers"));
         Assert.Equal(background, Play.Shown("BG(Clone)"));
         Assert.True(!remote || progress == 1f);
     }
