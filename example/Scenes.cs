@@ -122,7 +122,8 @@ public static class Scenes
 
     static void Place(GameObject root, string name, Type behaviour, string values, List<GameObject> top)
     {
-        GameObject go = name == "" ? root : top.Concat(root.transform.Cast<Transform>().Select(t => t.gameObject)).FirstOrDefault(g => "/" + g.name == name || g.name == name);
+        // The root, else an object placed before, else a new one (one at the top stays inactive until the root is done).
+        GameObject go = name == "" ? root : top.Concat(root.transform.Cast<Transform>().Select(t => t.gameObject)).FirstOrDefault(g => g.name == name.TrimStart('/'));
         if (go == null && name.StartsWith("/"))
         {
             go = new GameObject(name.Substring(1));
