@@ -107,18 +107,6 @@ public class BehaviourTests
         Assert.True(go != null && go.activeSelf);
     }
 
-    [Theory]
-    [InlineData(true)]
-    [InlineData(false)]
-    public void EffectDestroysItselfOnceItsParticlesAreDone(bool deleteOnFinish)
-    {
-        Play.Lobby();
-        GameObject vfx = Only("VFX(Clone)");
-        vfx.GetComponent<FXExpirationBehaviour>().shouldDeleteOnFinish = deleteOnFinish;
-        Play.Run(3.5f);
-        Assert.Equal(deleteOnFinish, vfx == null);
-    }
-
     [Fact]
     public void TextureLoadManagerUnloadsTheCardSpritesOnLeavingTheLobby()
     {
@@ -129,6 +117,18 @@ public class BehaviourTests
         Application.LoadLevel("LobbyLoader");
         Play.Run(0.1f);
         Assert.False(card.Collection.TexturesLoaded);
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void EffectDestroysItselfOnceItsParticlesAreDone(bool deleteOnFinish)
+    {
+        Play.Lobby();
+        GameObject vfx = Only("VFX(Clone)");
+        vfx.GetComponent<FXExpirationBehaviour>().shouldDeleteOnFinish = deleteOnFinish;
+        Play.Run(3.5f);
+        Assert.Equal(deleteOnFinish, vfx == null);
     }
 
     [Fact]
