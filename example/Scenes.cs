@@ -26,18 +26,6 @@ public static class Scenes
         { "TestHelpPanel", new[] { typeof(TestHelpPanel) } },
     };
 
-    // Behaviours the saved scenes hold besides the roots, by object: the root (""), a child of it, or an object
-    // at the top of the scene ("/Name"); with their inspector values ("Field=value": a number, a ticked box, or
-    // the path of an object from the root's fields, e.g. "LobbyCardPrefab.CardSprite").
-    static readonly Dictionary<string, (string Object, Type Behaviour, string Values)[]> Placed = new Dictionary<string, (string, Type, string)[]>
-    {
-        { "PreLobby", new[] { ("/Parse", typeof(DynamicParseInitializeBehaviour), ""), ("/Parse", typeof(PersistObject), "") } },
-        { "LobbyLoader", new[] { ("LoadingPanel", typeof(LoadingPanelEntry), "") } },
-        { "LobbyFull", new[] { ("", typeof(LobbyVFXScript), ""), ("", typeof(SpawnVFXScript), ""), ("", typeof(PlayAudioScript), ""),
-            ("", typeof(TextureLoadManager), "ManagedSprites=LobbyCardPrefab.CardSprite"), ("WebOnly", typeof(HideIfNotWeb), ""),
-            ("FromLevel5", typeof(ActiveOnLevelScript), "Level=5"), ("BelowLevel5", typeof(ActiveOnLevelScript), "Level=5 Invert=true") } },
-    };
-
     // Fields the game's code fills itself.
     static readonly string[] CodeSet = { "Lobby", "SaleDialogInstance" };
 
@@ -63,6 +51,18 @@ public static class Scenes
         { "UILogic.MoreGamesButton", typeof(Assets.CafeFramework.MoreGamesButton) },
         { "UILogic.TransitionDialog", typeof(TempleGatesFreespinTransition) },
         { "UILogic.FreeSpinSummaryDialog", typeof(tk2dTextMesh) },
+    };
+
+    // Behaviours the saved scenes hold besides the roots, by object: the root (""), a child of it, or an object
+    // at the top of the scene ("/Name"); with their inspector values ("Field=value": a number, a ticked box, or
+    // the path of an object from the root's fields, e.g. "LobbyCardPrefab.CardSprite").
+    static readonly Dictionary<string, (string Object, Type Behaviour, string Values)[]> Placed = new Dictionary<string, (string, Type, string)[]>
+    {
+        { "PreLobby", new[] { ("/Parse", typeof(DynamicParseInitializeBehaviour), ""), ("/Parse", typeof(PersistObject), "") } },
+        { "LobbyLoader", new[] { ("LoadingPanel", typeof(LoadingPanelEntry), "") } },
+        { "LobbyFull", new[] { ("", typeof(LobbyVFXScript), ""), ("", typeof(SpawnVFXScript), ""), ("", typeof(PlayAudioScript), ""),
+            ("", typeof(TextureLoadManager), "ManagedSprites=LobbyCardPrefab.CardSprite"), ("WebOnly", typeof(HideIfNotWeb), ""),
+            ("FromLevel5", typeof(ActiveOnLevelScript), "Level=5"), ("BelowLevel5", typeof(ActiveOnLevelScript), "Level=5 Invert=true") } },
     };
 
     // Buttons whose click is joined in the editor to a method of the root behaviour.
