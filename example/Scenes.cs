@@ -27,7 +27,7 @@ public static class Scenes
     };
 
     // Fields the game's code fills itself.
-    static readonly string[] CodeSet = { "Lobby", "SaleDialogInstance" };
+    static readonly string[] CodeSet = { "SaleDialogInstance" };
 
     // Prefabs not named "...Prefab": fields the code only copies with Instantiate.
     static readonly string[] Prefabs = { "VFX", "flashVFX", "SaleDialog" };

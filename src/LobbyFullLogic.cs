@@ -339,6 +339,7 @@ public class LobbyFullLogic : MonoBehaviour
         // Rewards are collected before the refresh, and the collection sound plays once if any
         // reward is in Credits.
         List<Incentive> granted = IncentiveManager.Instance.CollectRewards();
+        IncentiveManager.Instance.FlushAndCreateNoonIncentive();
         IncentiveManager.Instance.RefreshIncentives();
 
         bool playSound = false;

@@ -32,7 +32,6 @@ public class PreLobbyLogic : MonoBehaviour
             IncentiveManager.Instance.BuildInstallIncentives();
             user.UpdateResource(new Resource { Name = "InstallIncentives", Count = 1 });
         }
-        IncentiveManager.Instance.FlushAndCreateNoonIncentive();
 
         FB.Init(() => UserManager.Instance.RaiseFBInitialized());
         Application.LoadLevel("LobbyLoader");

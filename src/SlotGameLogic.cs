@@ -26,6 +26,7 @@ public class SlotGameLogic
     bool secondaryUIEnabled;
     HighRollerConfig PendingHighRoller;
     Level PendingSpins;
+    Action PendingMachineLevelUp;
 
     User User { get { return UserManager.Instance.User; } }
 
@@ -111,7 +112,8 @@ public class SlotGameLogic
 
     /// <summary>
     /// Pays the board's lines. A paid spin also grants EXP and machine XP of the bet and may
-    /// offer double or nothing; free spins add to the win counter.
+    /// offer double or nothing, unless it starts free spins; free spins add to the win counter.
+    /// The player is saved after each spin.
     /// </summary>
     public double Payout(bool free)
     {
@@ -130,9 +132,10 @@ public class SlotGameLogic
         if (!free)
         {
             GrantExp(bet);
-            PendingWin = win;
-            UI.ToggleDoubleOrNothing(secondaryUIEnabled && win > 0);
+            PendingWin = Machine.FreeSpinsWon() > 0 ? 0 : win;
+            UI.ToggleDoubleOrNothing(secondaryUIEnabled && PendingWin > 0);
         }
+        UserManager.Instance.Save();
         return win;
     }
 
@@ -174,14 +177,19 @@ public class SlotGameLogic
             double bonus = newLevel.DailyBonusCreditReward[Rarity - 1];
             User.Credits += bonus;
             UI.UpdateCredits(User.Credits);
-            UI.ShowMachineLevelUpDialog(Machine.Config.Name, newLevel.Level, bonus, bonus);
+            PendingMachineLevelUp = () => UI.ShowMachineLevelUpDialog(Machine.Config.Name, newLevel.Level, bonus, bonus);
             UI.ShowTopToaster(new ToasterConfig { Title = "Machine Level " + newLevel.Level + "!", Description = Machine.Config.Name, Image = ToasterView.MachineLevelImage, Duration = TimeSpan.FromSeconds(4) });
+            // After the player's level-up dialogs, if any: one dialog at a time.
+            if (User.Level == level)
+            {
+                ShowPendingDialogs();
+            }
         }
     }
 
     /// <summary>
-    /// Shows the level-up dialog, then the wheel spins the level grants, then a high-roller
-    /// machine unlocked at this level.
+    /// Shows the level-up dialog, then the wheel spins the level grants, then the machine's
+    /// level-up and a high-roller machine unlocked at this level.
     /// </summary>
     void LevelUp(Level level)
     {
@@ -203,18 +211,29 @@ public class SlotGameLogic
     {
         if (PendingSpins != null && PendingSpins.WheelSpins > 0)
         {
-            UI.LevelUpSpinDialog.OnClose = ShowPendingHighRoller;
+            UI.LevelUpSpinDialog.OnClose = ShowPendingDialogs;
             UI.ShowLevelUpSpinDialog(PendingSpins.LevelNum, PendingSpins.WheelSpins);
         }
         else
         {
-            ShowPendingHighRoller();
+            ShowPendingDialogs();
         }
         PendingSpins = null;
     }
 
-    void ShowPendingHighRoller()
+    /// <summary>
+    /// The machine's level-up dialog, then a high-roller machine unlocked at this level.
+    /// </summary>
+    void ShowPendingDialogs()
     {
+        if (PendingMachineLevelUp != null)
+        {
+            var show = PendingMachineLevelUp;
+            PendingMachineLevelUp = null;
+            show();
+            UI.MachineLevelUpDialog.OnClose += ShowPendingDialogs;
+            return;
+        }
         if (PendingHighRoller != null)
         {
             UI.ShowHighRollerUnlockDialog(PendingHighRoller);

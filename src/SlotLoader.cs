@@ -14,6 +14,7 @@ public class SlotLoader : MonoBehaviour
     public static string LatestMachine;
 
     public SymbolView SymbolViewPrefab;
+    public NetworkIssuesDialog NetworkIssuesDialog;
 
     UILogic UI;
     LoadTarget Target;
@@ -31,8 +32,16 @@ public class SlotLoader : MonoBehaviour
         var user = UserManager.Instance.User;
         var bundle = user.LastBundleConfig == null ? null : user.LastBundleConfig.GetBundle(LatestMachine, UserManager.Instance.GetExperiment("Bundles"));
         // A remote machine's downloaded bundle holds its config; a local one ships in Resources.
-        var config = new SlotConfig(new MemoryStream(Target.LoadType == "Remote"
-            ? File.ReadAllBytes(AssetBundleLoader.GetCachePath(LatestMachine + "Machine", bundle.Version))
+        // A remote machine whose download failed shows the network issues dialog instead.
+        var cached = Target.LoadType == "Remote" ? AssetBundleLoader.GetCachePath(LatestMachine + "Machine", bundle.Version) : null;
+        if (cached != null && !File.Exists(cached))
+        {
+            NetworkIssuesDialog.OnClose += () => GotoLobby(this, EventArgs.Empty);
+            NetworkIssuesDialog.gameObject.SetActive(true);
+            UI.Modal = ModalMode.Dialog;
+            return;
+        }
+        var config = new SlotConfig(new MemoryStream(cached != null ? File.ReadAllBytes(cached)
             : (Resources.Load("Machines/" + LatestMachine + "/" + LatestMachine + "Config") as TextAsset).bytes));
 
         SymbolViewPool.Instance.FlushAvailable();
@@ -50,6 +59,7 @@ public class SlotLoader : MonoBehaviour
         UI.UpdateWin(0);
         UI.ToggleDoubleOrNothing(false);
         UI.WatchToEarnButton.gameObject.SetActive(AdManager.Instance.HasFullScreenAdReady);
+        UI.SaleHUDButton.gameObject.SetActive(SaleManager.Instance.ActiveSale != null);
         UI.HelpDialog.BuildDialog(config, null);
         if (GameLogic.HasMachineLevels)
         {

@@ -47,8 +47,14 @@ namespace Engine
         public BuffManager BuffManager = new BuffManager();
         public UserStats Stats = new UserStats();
 
+        private BundleConfig lastBundleConfig;
+        /// <summary>The machine list; a new one unlocks its machines up to the player's level.</summary>
         [JsonIgnore]
-        public BundleConfig LastBundleConfig { get; set; }
+        public BundleConfig LastBundleConfig
+        {
+            get { return lastBundleConfig; }
+            set { lastBundleConfig = value; UnlockMachines(); }
+        }
 
         public Level Level
         {
@@ -130,8 +136,7 @@ namespace Engine
 
         /// <summary>
         /// Moves LevelNum up to the level Exp reaches; with grantRewards each level passed gives
-        /// its credits and wheel spins. Machines of the bundle config up to the player's level
-        /// that have no XP get 1 (unlocked). Answers whether the level went up.
+        /// its credits and wheel spins; then unlocks the machines. Answers whether the level went up.
         /// </summary>
         public bool CheckLevelUp(bool grantRewards)
         {
@@ -151,6 +156,15 @@ namespace Engine
             {
                 LevelNum = target;
             }
+            UnlockMachines();
+            return levelled;
+        }
+
+        /// <summary>
+        /// Machines of the bundle config up to the player's level that have no XP get 1 (unlocked).
+        /// </summary>
+        public void UnlockMachines()
+        {
             if(LastBundleConfig != null)
             {
                 foreach(BundleDescription bundle in LastBundleConfig.Bundles.FindAll(b => b.Level <= LevelNum && GameConfig.GetMachineXP(b, this) == 0))
@@ -158,7 +172,6 @@ namespace Engine
                     UpdateResource(new Resource { Name = GameConfig.GetMachineXPResourceKey(bundle), Count = 1 });
                 }
             }
-            return levelled;
         }
     }
 }
