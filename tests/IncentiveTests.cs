@@ -43,11 +43,15 @@ public class IncentiveTests
         Assert.Equal(5, Play.User.PendingIncentives.Count(i => i is RetentionIncentive));
         Assert.Single(Play.User.PendingIncentives.OfType<NoonIncentive>());
         Play.User.Experiments["RefreshNotifs"] = 0;
+        Incentive due = new NoonIncentive().Init(500);
+        due.TargetTime = Now.AddHours(-1);
+        Play.User.PendingIncentives.Add(due);
         UserManager.Instance.Save(true);
         string old = Play.Data;
         Play.Lobby(() => { foreach (string f in Directory.GetFiles(old)) File.Copy(f, Path.Combine(Play.Data, Path.GetFileName(f))); });
         Assert.Equal(5, Play.User.PendingIncentives.Count(i => i is RetentionIncentive));
         Assert.Single(Play.User.PendingIncentives.OfType<NoonIncentive>());
+        Assert.Equal(1, Play.User.GetResource("DailyNotifCollect").Count);
         Assert.Contains(2, Ids);
     }
 

@@ -39,6 +39,7 @@ public class LobbyTests
         Assert.Equal(rest.OrderByDescending(l => l), rest);
         Assert.Equal("Level 1", Play.Text("PlayerLevelText"));
         Assert.Equal("40,000.00", Play.Text("CreditView"));
+        Assert.Contains("Lobby", AudioSource.Played);
         Assert.Contains("<Pirates>", Play.Screen());
     }
 
@@ -61,6 +62,7 @@ public class LobbyTests
         Play.Lobby(() => Play.Serve("Content/1.0.0/Bundles.bytes", Nile));
         Assert.Equal(new[] { "Egypt", "Nile" }, Play.User.LastBundleConfig.Bundles.Select(b => b.Name));
         Assert.Equal(Nile, File.ReadAllText(Path.Combine(Play.Data, "Bundles.bytes")));
+        Assert.Equal(1, Play.User.GetResource("Nile_XP").Count);
         Play.Serve("Users/" + Play.User.UserID + "/UserMod.bytes", "{\"Version\":3,\"Message\":\"Sorry\",\"Resources\":[{\"Name\":\"Credits\",\"Count\":5000}]}");
         Reopen();
         Assert.Equal("Sorry", Play.Text("ModNotif"));
@@ -207,6 +209,18 @@ public class LobbyTests
         Assert.Equal("Slot", EngineHost.LoadedLevel);
         Assert.Equal("Remote", Play.Find<LoadTarget>().LoadType);
         Assert.True(File.Exists(AssetBundleLoader.GetCachePath("NileMachine", 2)));
+    }
+
+    [Fact]
+    public void RemoteMachineNotDownloadedShowsNetworkIssuesBackToLobby()
+    {
+        Play.Lobby(() => Disk(Nile));
+        Play.User.LastCollection = DateTime.Now;
+        Choose("Nile", 0.5f);
+        Assert.Equal("Slot", EngineHost.LoadedLevel);
+        Assert.True(Play.Shown("NetworkIssuesDialog"));
+        Play.Click("OKButton", 1.5f);
+        Assert.Equal("LobbyFull", EngineHost.LoadedLevel);
     }
 
     [Theory]

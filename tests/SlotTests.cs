@@ -11,7 +11,7 @@ public class SlotTests
     static User U => Play.User;
 
     // Egypt from the lobby on a cached remote config ("A,B,A": a symbol a reel, one row and line).
-    static void Slot(Action<User> setup = null, string reels = "A,B,A", bool pick = false)
+    static void Slot(Action<User> setup = null, string reels = "A,B,A", bool pick = false, int scatters = 3)
     {
         Play.Lobby();
         if (setup != null) setup(U);
@@ -23,7 +23,7 @@ public class SlotTests
         Directory.CreateDirectory(Path.GetDirectoryName(file));
         File.WriteAllText(file, "{'Name':'Egypt','StickyClearPattern':'Transition','Rows':1,'Wild':'W','Reels':[['"
             + reels.Replace(",", "'],['") + "']],'Paylines':[[0,0,0]],'Paytable':{'A':[0,0,5],'B':[0,0,10],'C':[0,0,25],'W':[0,2,50]},"
-            + "'FreeSpinSymbol':'S','FreeSpinCount':3,'FreeSpins':2,'PickTransition':" + (pick ? "true" : "false")
+            + "'FreeSpinSymbol':'S','FreeSpinCount':" + scatters + ",'FreeSpins':2,'PickTransition':" + (pick ? "true" : "false")
             + ",'PickSpins':[4],'Bets':[{'Amount':100,'Level':1},{'Amount':200,'Level':1},{'Amount':1000,'Level':4}]}");
         Application.LoadLevel("Slot");
         Play.Run(0.2f);
@@ -60,6 +60,7 @@ public class SlotTests
             Assert.Contains(Enumerable.Range(0, strip.Count), s => Enumerable.Range(0, 3).All(i => strip[(s + i) % strip.Count] == shown[r * 3 + i]));
         }
         Assert.Equal(100, U.Exp);
+        Assert.Equal(U.Credits + ",100", File.ReadAllText(Path.Combine(Play.Data, "Mini.dat")));
         Assert.Equal("100", Play.Text("LevelDisplay"));
         Assert.Equal(101, U.GetResource("Egypt_XP").Count);
         Assert.Equal(100f / 499, Play.Find<MachineLevelUI>().LevelBar.ClipRect.width, 3);
@@ -109,6 +110,7 @@ public class SlotTests
     public void BuyingOpensTheSaleWhenOneIsOn(bool fromMenu, bool sale, string dialog)
     {
         Slot(u => { u.Credits = fromMenu ? 1000 : 0; u.LevelNum = 3; u.Experiments["Sale40Off1"] = sale ? 1 : 0; });
+        Assert.Equal(sale, Play.Shown("SaleHUDButton"));
         Play.Click(fromMenu ? "MenuButton" : "SpinButton");
         Play.Click(fromMenu ? "PurchaseButton" : "BuyButton");
         Assert.True(Play.Shown(dialog));
@@ -182,6 +184,18 @@ public class SlotTests
     }
 
     [Fact]
+    public void MachineLevelUpWaitsForThePlayersLevelUpDialogs()
+    {
+        Slot(u => { u.Exp = 350; u.UpdateResource(new Resource { Name = "Egypt_XP", Count = 449 }); });
+        Play.Click("SpinButton", 2);
+        Play.Click("OKButton");
+        Assert.False(Play.Shown("MachineLevelUpDialog"));
+        Play.Click("OkButton");
+        Assert.True(Play.Shown("MachineLevelUpDialog"));
+        Assert.Equal(ModalMode.Dialog, UI.Modal);
+    }
+
+    [Fact]
     public void ReachingAHighRollerLevelOffersAJumpThere()
     {
         Slot(u => { u.Exp = 122400; u.CheckLevelUp(false); });
@@ -222,6 +236,18 @@ public class SlotTests
         Assert.Equal(total, U.GetResource("Egypt_Freespin_Result").Count);
         Assert.Equal(total, U.Credits);
         Assert.Equal(total == 0, Play.Shown("OutOfCreditsDialog"));
+    }
+
+    [Fact]
+    public void FreeSpinsWonWithAWinOfferNoDoubleOrNothing()
+    {
+        Slot(u => Sticky(u, "S", 1, 2), "W,W,W", scatters: 1);
+        Play.Click("SpinButton", 5);
+        Assert.Equal("2", Play.Text("SpinButtonText"));
+        Assert.False(Play.Shown("DoubleOrNothingButton"));
+        Play.Run(30);
+        Assert.Equal("slotmachine_button_spin", UI.SpinButtonArt.CurrentSpriteName);
+        Assert.False(Play.Shown("DoubleOrNothingButton"));
     }
 
     [Fact]
