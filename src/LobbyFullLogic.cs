@@ -1342,6 +1342,12 @@ public class LobbyFullLogic : MonoBehaviour
         return DateTime.Now - user.LastCollection > TimeSpan.FromMinutes(user.DailyBonusMinuteDuration);
     }
 
+    // The lobby's music ends with the lobby.
+    private void OnDestroy()
+    {
+        this.PlayMusic(null);
+    }
+
     private void PlayMusic(AudioClip clip)
     {
         if (this.CurrentMusic != null)
