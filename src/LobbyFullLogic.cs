@@ -339,6 +339,7 @@ public class LobbyFullLogic : MonoBehaviour
         // Rewards are collected before the refresh, and the collection sound plays once if any
         // reward is in Credits.
         List<Incentive> granted = IncentiveManager.Instance.CollectRewards();
+        IncentiveManager.Instance.FlushAndCreateNoonIncentive();
         IncentiveManager.Instance.RefreshIncentives();
 
         bool playSound = false;
@@ -1339,6 +1340,12 @@ public class LobbyFullLogic : MonoBehaviour
         // Uses local time, so a change to the device clock moves when the bonus becomes
         // collectable.
         return DateTime.Now - user.LastCollection > TimeSpan.FromMinutes(user.DailyBonusMinuteDuration);
+    }
+
+    // The lobby's music ends with the lobby.
+    private void OnDestroy()
+    {
+        this.PlayMusic(null);
     }
 
     private void PlayMusic(AudioClip clip)
