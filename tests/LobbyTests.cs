@@ -39,7 +39,7 @@ public class LobbyTests
         Assert.Equal(rest.OrderByDescending(l => l), rest);
         Assert.Equal("Level 1", Play.Text("PlayerLevelText"));
         Assert.Equal("40,000.00", Play.Text("CreditView"));
-        Assert.Equal("Lobby", SlotsAudioManager.Instance.GetComponents<AudioSource>().Single(a => a.isPlaying).clip.name);
+        Assert.Equal("Lobby", SlotsAudioManager.Instance.GetComponents<AudioSource>().Single(a => a.isPlaying && a.loop).clip.name);
         Assert.Contains("<Pirates>", Play.Screen());
     }
 
