@@ -282,13 +282,13 @@ public class LobbyFullLogic : MonoBehaviour
 
     private void UpdateFacebookState()
     {
-        // The login and gift buttons show only when FB is ready, the login bonus has not been
-        // granted and the experiment is on; the bonus resource hides them for good.
+        // The login and gift buttons show only when FB is ready and the experiment is on; the login
+        // button also needs the login bonus not granted, so the bonus resource hides it for good.
         bool fbEnabled = FB.IsInitialized && !UserManager.Instance.User.Resources.ContainsKey("FBLoginBonus") &&
             UserManager.Instance.GetExperiment("FacebookLogin") > 0;
 
         FacebookButton.gameObject.SetActive(fbEnabled);
-        GiftButton.gameObject.SetActive(fbEnabled);
+        GiftButton.gameObject.SetActive(FB.IsInitialized && UserManager.Instance.GetExperiment("FacebookLogin") > 0);
 
         // The static flag makes the persistence sync run at most once per app session, not once
         // per lobby visit.

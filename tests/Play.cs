@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -13,29 +14,42 @@ using Xunit;
 /// </summary>
 public static class Play
 {
-    public static string Data, Content;
+    public static string Data, Content, Cloud;
 
     public static void Start(string scene = "PreLobby", Action setup = null)
+    {
+        string root = Path.Combine(Path.GetTempPath(), "casino-tests", Guid.NewGuid().ToString("N"));
+        Content = Directory.CreateDirectory(Path.Combine(root, "content")).FullName;
+        Cloud = Directory.CreateDirectory(Path.Combine(root, "cloud")).FullName;
+        Restart(Path.Combine(root, "data"), scene, setup);
+    }
+
+    /// <summary>
+    /// Starts the program again, as a new process would, on the device with that data folder (a new one: another
+    /// device) and the same content and cloud.
+    /// </summary>
+    public static void Restart(string data, string scene = "PreLobby", Action setup = null)
     {
         // The cloud stand-in answers on pool threads: no waiting for the pool to grow while frames run.
         System.Threading.ThreadPool.SetMinThreads(8, 8);
         EngineHost.Reset();
-        Parse.ParseObject.ResetServer();
-        FB.Reset();
+        typeof(LobbyFullLogic).GetField("TriedFBSync", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        typeof(FacebookManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         AppStore.TestPays = false;
-        string root = Path.Combine(Path.GetTempPath(), "casino-tests", Guid.NewGuid().ToString("N"));
-        Data = Directory.CreateDirectory(Path.Combine(root, "data")).FullName;
-        Content = Directory.CreateDirectory(Path.Combine(root, "content")).FullName;
+        Data = Directory.CreateDirectory(data).FullName;
         EngineHost.PersistentDataPath = Data;
         PlatformConstants.S3_BASE = new Uri(Content).AbsoluteUri;
+        Parse.ParseObject.ServerFolder = FB.ServerFolder = Cloud;
+        FB.AccountName = null;
         if (setup != null) setup();
         Scenes.StartGame(scene);
     }
 
-    /// <summary>Starts at PreLobby and runs until the lobby shows.</summary>
-    public static void Lobby(Action setup = null)
+    /// <summary>Starts at PreLobby (again, on the device with that data folder, when given) and runs until the lobby shows.</summary>
+    public static void Lobby(Action setup = null, string data = null)
     {
-        Start("PreLobby", setup);
+        if (data == null) Start("PreLobby", setup);
+        else Restart(data, "PreLobby", setup);
         Run(2);
         Assert.Equal("LobbyFull", EngineHost.LoadedLevel);
     }

@@ -4,34 +4,35 @@ using System.Linq;
 using Engine;
 using Engine.Config;
 using Engine.Machine;
-using Parse;
 using Serialization;
 using UnityEngine;
 using Xunit;
 
 public class WheelTests
 {
-    // A saved player with wheel spins and the Facebook experiment on; the wheel deals only the given rewards.
+    // A saved player with wheel spins and the Facebook experiment on (signing in as Ann); the wheel deals only the given rewards.
     static void Lobby(double spins, Action<User> edit = null, params WheelRewardType[] only)
     {
         List<WheelReward> keep = GameConfig.Instance.WheelRewards;
         if (only.Length > 0) GameConfig.Instance.WheelRewards = only.Select(t => new WheelReward { RewardType = t, Weight = 1 }).ToList();
         try
         {
-            Play.Lobby(() =>
-            {
-                FB.AccountId = "42";
-                User u = new User { Credits = 40000 };
-                u.EnsureSetup();
-                u.SetupNewUser();
-                u.Experiments["FacebookLogin"] = 1;
-                u.Experiments["Sale40Off1"] = 0;
-                u.UpdateResource(new Resource { Name = LobbyWheelMachine.SpinAmountKey, Count = spins });
-                if (edit != null) edit(u);
-                UnitySerializer.SerializeToFile(u, "User4.dat");
-            });
+            Play.Lobby(() => SavePlayer("Ann", spins, edit));
         }
         finally { GameConfig.Instance.WheelRewards = keep; }
+    }
+
+    static void SavePlayer(string account, double spins = 0, Action<User> edit = null)
+    {
+        FB.AccountName = account;
+        User u = new User { Credits = 40000 };
+        u.EnsureSetup();
+        u.SetupNewUser();
+        u.Experiments["FacebookLogin"] = 1;
+        u.Experiments["Sale40Off1"] = 0;
+        u.UpdateResource(new Resource { Name = LobbyWheelMachine.SpinAmountKey, Count = spins });
+        if (edit != null) edit(u);
+        UnitySerializer.SerializeToFile(u, "User4.dat");
     }
 
     static string Sprite(string name)
@@ -180,32 +181,35 @@ public class WheelTests
         Assert.True(Play.Shown("PrizeWheel"));
     }
 
+    // Ann signs in on device A (the prompt of the second visit) and stays signed in on its next start, where saves
+    // reach the cloud; on device B her EXP comes back from the cloud.
     [Fact]
-    public void LoginPromptOnTheSecondVisitSyncsAndGrantsTheBonusOnce()
+    public void FacebookLoginAndCloudSaveOutliveTheRunAndTheDevice()
     {
-        Lobby(0, u =>
-        {
-            u.UpdateResource(new Resource { Name = "FBLoginPrompt", Count = 1 });
-            ParseUser p = ParseFacebookUtils.LogInAsync("42", "t", DateTime.UtcNow.AddDays(1)).Result;
-            User cloud = new User { Exp = 1300 };
-            cloud.EnsureSetup();
-            p["json"] = UnitySerializer.JSONSerialize(cloud, true);
-            p.SaveAsync().Wait();
-        });
+        Lobby(0, u => u.UpdateResource(new Resource { Name = "FBLoginPrompt", Count = 1 }));
         Play.Click("LoginButton", 4);
-        Assert.Equal(1300, Play.User.Exp);
-        Assert.Equal(40000 + 5000 + 2500, Play.User.Credits);
+        Assert.Equal(40000 + 2500, Play.User.Credits);
         Assert.True(Play.User.IsFBUser);
         Assert.False(Play.Shown("FacebookButton"));
         Assert.StartsWith("You've successfully connected!", Play.Text("GenericTextDialog"));
-        Play.User.Exp = 2000;
-        UserManager.Instance.Save(true);
-        Play.Run(0.5f);
-        ParseUser saved = (ParseUser)ParseObject.GetQuery("_User").WhereEqualTo("facebookId", "42").FirstOrDefaultAsync().Result;
-        Assert.Equal(2000, UnitySerializer.JSONDeserialize<User>(saved.Get<string>("json")).Exp);
         Play.Find<LobbyFullLogic>().LoginDialog.Show();
         Play.Click("LoginButton", 4);
-        Assert.Equal(47500, Play.User.Credits);
+        Assert.Equal(42500, Play.User.Credits);
+        string a = Play.Data;
+        Play.Lobby(null, a);
+        Assert.True(FB.IsLoggedIn);
+        Assert.False(Play.Shown("FacebookButton"));
+        Assert.True(Play.Shown("GiftButton"));
+        Play.Run(1);
+        Play.User.Exp = 1300;
+        UserManager.Instance.Save(true);
+        Play.Run(0.5f);
+        Play.Lobby(() => SavePlayer("Ann"), a + "B");
+        Play.Click("FacebookButton");
+        Play.Click("LoginButton", 4);
+        Assert.Equal(1300, Play.User.Exp);
+        Assert.Equal(3, Play.User.Level.LevelNum);
+        Assert.Equal(40000 + 5000 + 2500, Play.User.Credits);
     }
 
     [Theory]
@@ -226,59 +230,42 @@ public class WheelTests
         Assert.Equal(after, Play.User.GetResource("FBLoginPrompt").Count);
     }
 
+    // Ann signs in through the gift button; Bob, on another device, sends her a gift she collects once on her next start.
     [Fact]
-    public void GiftButtonAsksToLogInWhenLoggedOut()
+    public void GiftsGoFromTheFriendSelectorToTheFriendsInbox()
     {
         Lobby(0);
         Play.Click("GiftButton");
         Assert.Contains("need to be logged into Facebook", Play.Text("GenericTextDialog"));
         Play.Click("ActionButton");
-        Play.Click("LoginButton");
+        Play.Click("LoginButton", 4);
         Assert.True(FB.IsLoggedIn);
-    }
-
-    [Fact]
-    public void GiftInboxOpensGiftsAndUpdatesTheBadge()
-    {
-        Lobby(0);
-        FB.Login("user_friends", null);
-        FB.AddRequest("7", "Ann", "42", "gift", "");
-        FB.AddRequest("8", "Bob", "42", "gift", "");
-        FB.AddRequest("7", "Ann", "43", "gift", "");
+        string a = Play.Data;
+        Play.Lobby(() => SavePlayer("Bob"), a + "C");
+        Play.Click("FacebookButton");
+        Play.Click("LoginButton", 4);
         Play.Click("GiftButton");
-        Assert.Equal("Ann sent you 1000 credits! (2 waiting)", Play.Text("GiftText"));
-        Play.Click("OpenButton");
-        Assert.Equal(41000, Play.User.Credits);
-        Assert.Equal("1", Play.Text("GiftBadge"));
-        Assert.Equal("Bob sent you 1000 credits! (1 waiting)", Play.Text("GiftText"));
-        Play.Click("OpenButton");
-        Assert.Equal(42000, Play.User.Credits);
-        Assert.Equal("0", Play.Text("GiftBadge"));
-        Assert.Equal("No more gifts.", Play.Text("GiftText"));
-        Assert.False(Play.Shown("OpenButton"));
-        Assert.Equal("43", FB.Requests.Single().ToId);
-        Play.Click("SendGiftsButton");
         Assert.True(Play.Shown("MFSDialog"));
-    }
-
-    [Fact]
-    public void FriendSelectorSendsGiftsToTheChosenFriends()
-    {
-        Lobby(0);
-        FB.Login("user_friends", null);
-        FB.AddFriend("7", "Ann");
-        FB.AddFriend("8", "Bob");
-        Play.Click("GiftButton");
-        Play.Click("SendButton");
-        Assert.True(Play.Shown("MFSDialog"));
-        Play.Click("Bob");
+        Play.Click("Ann");
         Play.Click("Ann");
         Play.Click("Ann");
         Assert.Equal("1 friends selected", Play.Text("SelectedText"));
         Play.Click("SendButton");
         Assert.False(Play.Shown("MFSDialog"));
-        FB.Request sent = FB.Requests.Single();
-        Assert.Equal("8", sent.ToId);
-        Assert.Equal(PlatformConstants.GetConfig<FacebookGiftConfig>().Gifts[0].Message, sent.Message);
+        Play.Lobby(null, a);
+        Assert.Equal("1", Play.Text("GiftBadge"));
+        Play.Click("GiftButton");
+        Assert.Equal("Bob sent you 1000 credits! (1 waiting)", Play.Text("GiftText"));
+        Play.Click("OpenButton");
+        Assert.Equal(42500 + 1000, Play.User.Credits);
+        Assert.Equal("0", Play.Text("GiftBadge"));
+        Assert.Equal("No more gifts.", Play.Text("GiftText"));
+        Assert.False(Play.Shown("OpenButton"));
+        Play.Click("SendGiftsButton");
+        Assert.True(Play.Shown("MFSDialog"));
+        Play.Lobby(null, a);
+        Play.Click("GiftButton");
+        Assert.True(Play.Shown("MFSDialog"));
+        Assert.Equal(43500, Play.User.Credits);
     }
 }

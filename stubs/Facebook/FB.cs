@@ -1,8 +1,9 @@
 // Stands in for the Facebook SDK sign-in service (FB), not rebuilt: init and login state, user id, token, and the
-// Graph calls the game makes for friends and app requests (gifts), held in memory. Tests set them up with
-// AccountId, AddFriend, AddRequest and Reset.
+// Graph calls the game makes for friends and app requests (gifts). Accounts and app requests are kept in the
+// server's folder (Facebook.json), the device's login in its data folder; every other account is a friend.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
 
@@ -13,90 +14,96 @@ namespace Facebook
 
 public static class FB
 {
-    public class Request
+    class Server
     {
-        public string Id, FromId, FromName, ToId, Message, Data;
+        public Dictionary<string, string> Accounts = new Dictionary<string, string>();
+        public List<Request> Requests = new List<Request>();
     }
 
-    /// <summary>The account Login signs in as; a new one is made on the first login when unset.</summary>
-    public static string AccountId { get; set; }
+    class Request
+    {
+        public string Id, FromId, ToId, Message, Data;
+    }
+
+    class Session
+    {
+        public string UserId, AccessToken;
+        public DateTime ExpiresAt;
+    }
+
+    /// <summary>The server's folder; a missing or unreadable one fails the call, as an unreachable server does.</summary>
+    public static string ServerFolder { get; set; }
+    /// <summary>The name of the account Login signs in as; unset, the device's own account, made on its first login.</summary>
+    public static string AccountName { get; set; }
     public static bool IsInitialized { get; private set; }
     public static bool IsLoggedIn { get; private set; }
     public static string UserId { get; private set; }
     public static string AccessToken { get; private set; }
     public static DateTime AccessTokenExpiresAt { get; private set; }
-    public static readonly List<Request> Requests = new List<Request>();
-    private static readonly Dictionary<string, string> Friends = new Dictionary<string, string>();
     private static long lastId = DateTime.UtcNow.Ticks;
 
+    private static string LoginFile { get { return Path.Combine(UnityEngine.Application.persistentDataPath, "FacebookLogin.json"); } }
+
+    // Brings back the device's last login, as the SDK does.
     public static void Init(Action onInitComplete)
     {
+        Session session = File.Exists(LoginFile) ? JsonConvert.DeserializeObject<Session>(File.ReadAllText(LoginFile)) : new Session();
+        UserId = session.UserId;
+        AccessToken = session.AccessToken;
+        AccessTokenExpiresAt = session.ExpiresAt;
+        IsLoggedIn = UserId != null;
         IsInitialized = true;
         if (onInitComplete != null) { onInitComplete(); }
     }
 
     public static void Login(string scope, FacebookDelegate callback)
     {
-        if (IsInitialized)
+        Reply(callback, !IsInitialized ? new FBResult(null, "FB.Init was not called") : Call(server =>
         {
-            UserId = AccountId ?? (AccountId = NewId());
-            AccessToken = Guid.NewGuid().ToString("N");
-            AccessTokenExpiresAt = DateTime.UtcNow.AddDays(60);
+            string id = AccountName == null ? UserId : server.Accounts.FirstOrDefault(a => a.Value == AccountName).Key;
+            if (id == null)
+            {
+                id = NewId();
+                server.Accounts[id] = AccountName ?? "Player " + id;
+            }
+            Session session = new Session { UserId = id, AccessToken = Guid.NewGuid().ToString("N"), ExpiresAt = DateTime.UtcNow.AddDays(60) };
+            File.WriteAllText(LoginFile, JsonConvert.SerializeObject(session));
+            UserId = id;
+            AccessToken = session.AccessToken;
+            AccessTokenExpiresAt = session.ExpiresAt;
             IsLoggedIn = true;
-        }
-        Reply(callback, IsLoggedIn ? new { access_token = AccessToken, user_id = UserId } : null, "FB.Init was not called");
+            return new { access_token = AccessToken, user_id = UserId };
+        }, null));
     }
 
     public static void API(string query, Facebook.HttpMethod method, FacebookDelegate callback)
     {
-        object body = null;
-        if (IsLoggedIn && method == Facebook.HttpMethod.DELETE)
+        Reply(callback, !IsLoggedIn ? new FBResult(null, "Not logged in") : Call(server =>
         {
-            body = new { success = Requests.RemoveAll(r => "/" + r.Id == query) > 0 };
-        }
-        else if (IsLoggedIn && query == "/me/friends")
-        {
-            body = new { data = Friends.Select(f => new { id = f.Key, name = f.Value }) };
-        }
-        else if (IsLoggedIn && query == "/me/apprequests")
-        {
-            body = new { data = Requests.Where(r => r.ToId == UserId).Select(r => new { id = r.Id, from = new { id = r.FromId, name = r.FromName }, message = r.Message, data = r.Data }) };
-        }
-        Reply(callback, body, IsLoggedIn ? "Unsupported query " + query : "Not logged in");
+            if (method == Facebook.HttpMethod.DELETE)
+            {
+                return new { success = server.Requests.RemoveAll(r => "/" + r.Id == query) > 0 };
+            }
+            if (query == "/me/friends")
+            {
+                return new { data = server.Accounts.Where(a => a.Key != UserId).Select(a => new { id = a.Key, name = a.Value }) };
+            }
+            if (query == "/me/apprequests")
+            {
+                return new { data = server.Requests.Where(r => r.ToId == UserId).Select(r => new { id = r.Id, from = new { id = r.FromId, name = server.Accounts[r.FromId] }, message = r.Message, data = r.Data }) };
+            }
+            return null;
+        }, "Unsupported query " + query));
     }
 
     public static void AppRequest(string message, string[] to, string data, FacebookDelegate callback)
     {
-        string id = null;
-        if (IsLoggedIn && to != null && to.Length > 0)
+        Reply(callback, !IsLoggedIn || to == null || to.Length == 0 ? new FBResult(null, "Request not sent") : Call(server =>
         {
-            id = NewId();
-            foreach (string friend in to)
-            {
-                Requests.Add(new Request { Id = id + "_" + friend, FromId = UserId, ToId = friend, Message = message, Data = data });
-            }
-        }
-        Reply(callback, id != null ? new { request = id, to = to } : null, "Request not sent");
-    }
-
-    public static void AddFriend(string id, string name)
-    {
-        Friends[id] = name;
-    }
-
-    public static string AddRequest(string fromId, string fromName, string toId, string message, string data)
-    {
-        Request request = new Request { Id = NewId(), FromId = fromId, FromName = fromName, ToId = toId, Message = message, Data = data };
-        Requests.Add(request);
-        return request.Id;
-    }
-
-    public static void Reset()
-    {
-        IsInitialized = IsLoggedIn = false;
-        AccountId = UserId = AccessToken = null;
-        Requests.Clear();
-        Friends.Clear();
+            string id = NewId();
+            server.Requests.AddRange(to.Select(friend => new Request { Id = id + "_" + friend, FromId = UserId, ToId = friend, Message = message, Data = data }));
+            return new { request = id, to = to };
+        }, null));
     }
 
     private static string NewId()
@@ -104,11 +111,28 @@ public static class FB
         return (++lastId).ToString();
     }
 
-    private static void Reply(FacebookDelegate callback, object body, string error)
+    // Runs a call on the server's storage: its answer, else the error given, or the storage's own when it can't be had.
+    private static FBResult Call(Func<Server, object> call, string error)
+    {
+        string file = Path.Combine(ServerFolder, "Facebook.json");
+        try
+        {
+            Server server = File.Exists(file) ? JsonConvert.DeserializeObject<Server>(File.ReadAllText(file)) : new Server();
+            object body = call(server);
+            File.WriteAllText(file, JsonConvert.SerializeObject(server));
+            return body != null ? new FBResult(JsonConvert.SerializeObject(body), null) : new FBResult(null, error);
+        }
+        catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+        {
+            return new FBResult(null, e.Message);
+        }
+    }
+
+    private static void Reply(FacebookDelegate callback, FBResult result)
     {
         if (callback != null)
         {
-            callback(body != null ? new FBResult(JsonConvert.SerializeObject(body), null) : new FBResult(null, error));
+            callback(result);
         }
     }
 }

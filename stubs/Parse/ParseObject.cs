@@ -1,15 +1,19 @@
-// Stands in for the Parse SDK's ParseObject; the Parse server is replaced by an in-memory store in this process.
+// Stands in for the Parse SDK's ParseObject; the Parse server is replaced by a folder on this machine (its storage).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
 
 namespace Parse
 {
     public class ParseObject
     {
-        // The "server": the last saved copy of every object.
-        static readonly List<ParseObject> server = new List<ParseObject>();
+        // The "server": the last saved copy of every object, a JSON file each (CLASS-ID.json) in this folder.
+        // A missing or unreadable folder fails the call, as an unreachable server does.
+        public static string ServerFolder { get; set; }
+        static readonly object server = new object();
         Dictionary<string, object> fields = new Dictionary<string, object>();
 
         public ParseObject(string className) { ClassName = className; }
@@ -43,10 +47,16 @@ namespace Parse
         {
             lock (server)
             {
-                if (obj.ObjectId == null) obj.ObjectId = Guid.NewGuid().ToString("N").Substring(0, 10);
-                copy.ObjectId = obj.ObjectId;
-                server.RemoveAll(o => o.ObjectId == obj.ObjectId);
-                server.Add(copy);
+                string id = obj.ObjectId ?? Guid.NewGuid().ToString("N").Substring(0, 10);
+                // Other objects are kept as pointers: their class and id.
+                JObject json = new JObject();
+                foreach (KeyValuePair<string, object> f in copy.fields)
+                {
+                    ParseObject o = f.Value as ParseObject;
+                    json[f.Key] = o != null ? new JObject { { "className", o.ClassName }, { "objectId", o.ObjectId } } : new JValue(f.Value);
+                }
+                File.WriteAllText(Path.Combine(ServerFolder, obj.ClassName + "-" + id + ".json"), json.ToString());
+                obj.ObjectId = id;
             }
         }
 
@@ -59,7 +69,19 @@ namespace Parse
 
         internal static List<ParseObject> Find(string className, Func<ParseObject, bool> match)
         {
-            lock (server) return server.Where(o => o.ClassName == className && match(o)).Select(o => o.Copy()).ToList();
+            lock (server) return Directory.GetFiles(ServerFolder, className + "-*.json").Select(Read).Where(match).ToList();
+        }
+
+        static ParseObject Read(string file)
+        {
+            string[] name = Path.GetFileNameWithoutExtension(file).Split('-');
+            ParseObject obj = name[0] == "_User" ? new ParseUser() : new ParseObject(name[0]);
+            obj.ObjectId = name[1];
+            foreach (JProperty p in JObject.Parse(File.ReadAllText(file)).Properties())
+            {
+                obj.fields[p.Name] = p.Value is JObject ? new ParseObject((string)p.Value["className"]) { ObjectId = (string)p.Value["objectId"] } : ((JValue)p.Value).Value;
+            }
+            return obj;
         }
 
         // Objects are equal on the server when they are the same saved object.
@@ -68,13 +90,6 @@ namespace Parse
             if (a is ParseObject && b is ParseObject)
                 return ((ParseObject)a).ObjectId != null && ((ParseObject)a).ObjectId == ((ParseObject)b).ObjectId;
             return Equals(a, b);
-        }
-
-        // Empties the server and logs out (tests).
-        public static void ResetServer()
-        {
-            lock (server) server.Clear();
-            ParseUser.CurrentUser = null;
         }
     }
 }

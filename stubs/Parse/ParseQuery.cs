@@ -1,4 +1,4 @@
-// Stands in for the Parse SDK's ParseQuery, run against the in-memory store.
+// Stands in for the Parse SDK's ParseQuery, run against the server's storage (ParseObject.ServerFolder).
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;

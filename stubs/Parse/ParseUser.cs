@@ -1,4 +1,4 @@
-// Stands in for the Parse SDK's ParseUser: a user object of the in-memory store and the logged-in user.
+// Stands in for the Parse SDK's ParseUser: a user object of the server and the logged-in user.
 namespace Parse
 {
     public class ParseUser : ParseObject
