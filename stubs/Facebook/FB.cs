@@ -47,33 +47,38 @@ public static class FB
     // Brings back the device's last login, as the SDK does.
     public static void Init(Action onInitComplete)
     {
-        Session session = File.Exists(LoginFile) ? JsonConvert.DeserializeObject<Session>(File.ReadAllText(LoginFile)) : new Session();
-        UserId = session.UserId;
-        AccessToken = session.AccessToken;
-        AccessTokenExpiresAt = session.ExpiresAt;
-        IsLoggedIn = UserId != null;
+        SignIn(File.Exists(LoginFile) ? JsonConvert.DeserializeObject<Session>(File.ReadAllText(LoginFile)) : new Session());
         IsInitialized = true;
         if (onInitComplete != null) { onInitComplete(); }
     }
 
     public static void Login(string scope, FacebookDelegate callback)
     {
-        Reply(callback, !IsInitialized ? new FBResult(null, "FB.Init was not called") : Call(server =>
+        Session session = new Session { AccessToken = Guid.NewGuid().ToString("N"), ExpiresAt = DateTime.UtcNow.AddDays(60) };
+        FBResult result = !IsInitialized ? new FBResult(null, "FB.Init was not called") : Call(server =>
         {
-            string id = AccountName == null ? UserId : server.Accounts.FirstOrDefault(a => a.Value == AccountName).Key;
-            if (id == null)
+            session.UserId = AccountName == null ? UserId : server.Accounts.FirstOrDefault(a => a.Value == AccountName).Key;
+            if (session.UserId == null)
             {
-                id = NewId();
-                server.Accounts[id] = AccountName ?? "Player " + id;
+                session.UserId = NewId();
+                server.Accounts[session.UserId] = AccountName ?? "Player " + session.UserId;
             }
-            Session session = new Session { UserId = id, AccessToken = Guid.NewGuid().ToString("N"), ExpiresAt = DateTime.UtcNow.AddDays(60) };
-            File.WriteAllText(LoginFile, JsonConvert.SerializeObject(session));
-            UserId = id;
-            AccessToken = session.AccessToken;
-            AccessTokenExpiresAt = session.ExpiresAt;
-            IsLoggedIn = true;
-            return new { access_token = AccessToken, user_id = UserId };
-        }, null));
+            return session;
+        }, null);
+        if (result.Error == null)
+        {
+            File.WriteAllText(LoginFile, result.Text);
+            SignIn(session);
+        }
+        Reply(callback, result);
+    }
+
+    private static void SignIn(Session session)
+    {
+        UserId = session.UserId;
+        AccessToken = session.AccessToken;
+        AccessTokenExpiresAt = session.ExpiresAt;
+        IsLoggedIn = UserId != null;
     }
 
     public static void API(string query, Facebook.HttpMethod method, FacebookDelegate callback)

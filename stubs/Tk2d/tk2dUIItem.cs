@@ -5,11 +5,13 @@ public class tk2dUIItem : MonoBehaviour
 {
     public event System.Action OnClick;
 
-    // Clicks the item as a touch would: only an enabled item on an active object answers.
+    // Clicks the item as a touch would: only an enabled item on an active object answers; as in the engine, an
+    // exception in a handler is logged and the game goes on.
     public bool SimulateClick()
     {
         if (!enabled || !gameObject.activeInHierarchy || OnClick == null) return false;
-        OnClick();
+        try { OnClick(); }
+        catch (System.Exception e) { Debug.LogException(e); }
         return true;
     }
 }
