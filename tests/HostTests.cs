@@ -18,7 +18,7 @@ public class HostTests
         {
             Console.SetIn(new StringReader("click Flip\nshow\nquit\nshow\n"));
             Console.SetOut(screen);
-            Assert.Equal(0, Program.Main(new[] { "--data", Play.Data, "--content", Play.Content, "--scene", "CardTest" }));
+            Assert.Equal(0, Program.Main(new[] { "--data", Play.Data, "--content", Play.Content, "--cloud", Play.Cloud, "--facebook", "Ann", "--scene", "CardTest" }));
         }
         finally
         {
@@ -26,6 +26,7 @@ public class HostTests
             Console.SetOut(output);
         }
         Assert.Equal(new Uri(Play.Content).AbsoluteUri, PlatformConstants.S3_BASE);
+        Assert.Equal(new[] { Play.Cloud, Play.Cloud, "Ann" }, new[] { Parse.ParseObject.ServerFolder, FB.ServerFolder, FB.AccountName });
         Assert.Equal(1, screen.ToString().Split("[CardTest]").Length - 1);
         Assert.Contains("Card", screen.ToString());
         Assert.Equal(2, Program.Main(new string[0]));
