@@ -53,11 +53,13 @@ public static class Scenes
         { "UILogic.FreeSpinSummaryDialog", typeof(tk2dTextMesh) },
     };
 
-    // Buttons whose click is joined in the editor to a method of the root behaviour.
+    // Buttons (PARENT/NAME: under the root's object PARENT) whose click, or other touch event, is joined in the
+    // editor to a method of the root behaviour.
     static readonly Dictionary<Type, string[]> Buttons = new Dictionary<Type, string[]>
     {
-        { typeof(UILogic), new[] { "SpinButton:UISpin", "BetAddButton:UIAddBet", "BetSubtractButton:UISubBet",
-            "MenuButton:UIMenu", "QuestsButton:UIQuests", "TransitionConfirmButton:UITransitionConfirm" } },
+        { typeof(UILogic), new[] { "SpinButton:UISpin", "SpinButton:UISpin_Down:OnDown", "SpinButton:UISpin_Up:OnUp",
+            "BetAddButton:UIAddBet", "BetSubtractButton:UISubBet", "MenuButton:UIMenu", "QuestsButton:UIQuests",
+            "TransitionDialog/TransitionConfirmButton:UITransitionConfirm" } },
     };
 
     static Dictionary<string, UnityEngine.Object> assets;
@@ -93,10 +95,12 @@ public static class Scenes
             if (!Buttons.TryGetValue(c.GetType(), out joins)) continue;
             foreach (string[] join in joins.Select(j => j.Split(':')))
             {
-                Transform t = root.transform.Cast<Transform>().FirstOrDefault(x => x.name == join[0]);
-                GameObject go = t != null ? t.gameObject : Child(join[0], root, false);
+                string[] path = join[0].Split('/');
+                Transform parent = path.Length > 1 ? root.transform.Cast<Transform>().First(x => x.name == path[0]) : root.transform;
+                Transform t = parent.Cast<Transform>().FirstOrDefault(x => x.name == path.Last());
+                GameObject go = t != null ? t.gameObject : Child(path.Last(), parent.gameObject, false);
                 tk2dUIItem item = (tk2dUIItem)Make(typeof(tk2dUIItem), go, new List<object>());
-                item.OnClick += (Action)Delegate.CreateDelegate(typeof(Action), c, join[1]);
+                typeof(tk2dUIItem).GetEvent(join.Length > 2 ? join[2] : "OnClick").AddEventHandler(item, Delegate.CreateDelegate(typeof(Action), c, join[1]));
             }
         }
         root.SetActive(true);

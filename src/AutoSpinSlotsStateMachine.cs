@@ -25,6 +25,10 @@ public class AutoSpinSlotsStateMachine : SlotsStateMachine
 
     void NextSpin()
     {
+        if (WaitForDialogBlock(NextSpin))
+        {
+            return;
+        }
         SpinsLeft--;
         GameLogic.UI.ShowFreeSpinCount(SpinsLeft);
         CurrentState.AttemptSpin();

@@ -3,11 +3,13 @@ using System.Collections.Generic;
 
 /// <summary>
 /// The pick transition before free spins: the dialog's options all hide one value drawn from the
-/// config's choices; the pick reveals it and it becomes the number of free spins.
+/// config's choices; the pick reveals it and it becomes the number of free spins, at the confirm
+/// button or a few seconds later.
 /// </summary>
 public class PickRewardTransitionDialog : SlotAnimation
 {
     UILogic UI;
+    TempleGatesFreespinTransition Transition;
     Action<int> OnPicked;
     int Picked;
 
@@ -24,13 +26,26 @@ public class PickRewardTransitionDialog : SlotAnimation
         UI = view.UI;
         UI.Modal = ModalMode.Dialog;
         UI.TransitionDialog.SetActive(true);
-        UI.TransitionDialog.GetComponentInChildren<TempleGatesFreespinTransition>().Init(this);
+        Transition = UI.TransitionDialog.GetComponentInChildren<TempleGatesFreespinTransition>();
+        Transition.Init(this);
+        UI.OnUITransitionConfirm += Confirm;
     }
 
     public override void Stop()
     {
+        UI.OnUITransitionConfirm -= Confirm;
         UI.TransitionDialog.SetActive(false);
         UI.Modal = ModalMode.Off;
+    }
+
+    // Before the pick no completion waits, and the confirm does nothing.
+    void Confirm()
+    {
+        if (Transition.IsInvoking("RaiseComplete"))
+        {
+            Transition.CancelInvoke("RaiseComplete");
+            RaiseComplete();
+        }
     }
 
     public void RaiseComplete()

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using Assets.Scripts.Model;
 using Engine;
 using UnityEngine;
 
@@ -12,6 +11,7 @@ using UnityEngine;
 public class SlotLoader : MonoBehaviour
 {
     public static string LatestMachine;
+    const float AutoSpinHoldTime = 1f;
 
     public SymbolView SymbolViewPrefab;
 
@@ -20,8 +20,7 @@ public class SlotLoader : MonoBehaviour
     SlotView View;
     SlotGameLogic GameLogic;
     SlotsStateMachine StateMachine;
-    Action<Achievement> QuestComplete;
-    event Action<string> OnRewardLink;
+    bool HeldIntoAutoSpin;
 
     void Start()
     {
@@ -59,7 +58,14 @@ public class SlotLoader : MonoBehaviour
         UI.UpdateExp(user.Exp, true);
 
         // The modal backdrop takes the touches meant for the machine's buttons.
-        UI.OnUISpin += () => { if (UI.Modal == ModalMode.Off) View.RaiseSpin(); };
+        // Holding the spin button starts auto spin; a press ends it, but not the lift of that hold.
+        UI.OnUISpin += () => {
+            if (HeldIntoAutoSpin) HeldIntoAutoSpin = false;
+            else if (StateMachine.AutoSpinning) StateMachine.StopAutoSpin();
+            else if (UI.Modal == ModalMode.Off) View.RaiseSpin();
+        };
+        UI.OnUISpin_Down += () => { HeldIntoAutoSpin = false; Invoke("StartAutoSpin", AutoSpinHoldTime); };
+        UI.OnUISpin_Up += () => CancelInvoke("StartAutoSpin");
         UI.OnUIAddBet += () => ChangeBet(1);
         UI.OnUISubBet += () => ChangeBet(-1);
         UI.OnUIMenuClicked += OpenMenu;
@@ -69,30 +75,18 @@ public class SlotLoader : MonoBehaviour
         UI.OnRewardRedeemed += ShowRedeemedCredits;
         UI.HelpDialog.OnClose += () => UI.Modal = ModalMode.Off;
         View.OnCannotAffordSpin += UI.DisplayOutOfCreditsDialog;
-        // UILogic keeps these two handlers private.
-        QuestComplete = (Action<Achievement>)Delegate.CreateDelegate(typeof(Action<Achievement>), UI, "Instance_QuestComplete");
-        UserManager.Instance.QuestComplete += QuestComplete;
-        OnRewardLink += (Action<string>)Delegate.CreateDelegate(typeof(Action<string>), UI, "Instance_OnRewardLink");
+        View.OnCannotAffordSpin += StateMachine.StopAutoSpin;
 
         UI.Modal = ModalMode.Off;
         StateMachine.TransitionTo(new IdleGameState());
     }
 
-    void OnDestroy()
+    void StartAutoSpin()
     {
-        UserManager.Instance.QuestComplete -= QuestComplete;
-    }
-
-    /// <summary>
-    /// The device hands the app a link it was opened with; "<LINK_SCHEME>://reward/<id>" redeems
-    /// that reward.
-    /// </summary>
-    public void OnOpenURL(string url)
-    {
-        string prefix = PlatformConstants.LINK_SCHEME + "://reward/";
-        if (url.StartsWith(prefix) && OnRewardLink != null)
+        if (UI.Modal == ModalMode.Off && StateMachine.CurrentState is IdleGameState && !StateMachine.AutoSpinning)
         {
-            OnRewardLink(url.Substring(prefix.Length));
+            HeldIntoAutoSpin = true;
+            StateMachine.StartAutoSpin();
         }
     }
 

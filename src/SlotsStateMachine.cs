@@ -1,5 +1,8 @@
+using System;
+
 /// <summary>
-/// Runs the slot game states of a machine and starts free spins when a spin triggers them.
+/// Runs the slot game states of a machine, starts free spins when a spin triggers them and plays
+/// paid spins one after another while auto spinning.
 /// </summary>
 public class SlotsStateMachine
 {
@@ -7,6 +10,7 @@ public class SlotsStateMachine
     public SlotGameLogic GameLogic { get; private set; }
     public SlotMachine SlotMachine { get; private set; }
     public SlotsGameState CurrentState { get; private set; }
+    public bool AutoSpinning { get; private set; }
 
     public SlotsStateMachine(SlotView view, SlotGameLogic gameLogic, SlotMachine slotMachine)
     {
@@ -27,6 +31,58 @@ public class SlotsStateMachine
             state.StateMachine = this;
             state.EnterState();
         }
+        // Auto spin goes on once free spins won during it are done.
+        if (state is IdleGameState && AutoSpinning)
+        {
+            NextAutoSpin();
+        }
+    }
+
+    public void StartAutoSpin()
+    {
+        AutoSpinning = true;
+        NextAutoSpin();
+    }
+
+    /// <summary>
+    /// Ends auto spin; during free spins the button keeps their count until they are done.
+    /// </summary>
+    public void StopAutoSpin()
+    {
+        if (AutoSpinning && CurrentState != null)
+        {
+            GameLogic.UI.HideFreeSpinCount();
+        }
+        AutoSpinning = false;
+    }
+
+    void NextAutoSpin()
+    {
+        if (AutoSpinning && !WaitForDialogBlock(NextAutoSpin))
+        {
+            GameLogic.UI.HideFreeSpinCount(autospinning: true);
+            CurrentState.AttemptSpin();
+        }
+    }
+
+    /// <summary>
+    /// While a quest-complete dialog or the rate-app flow is open, runs next once it closes and
+    /// answers true.
+    /// </summary>
+    protected bool WaitForDialogBlock(Action next)
+    {
+        UILogic ui = GameLogic.UI;
+        if (!ui.HasDialogBlock())
+        {
+            return false;
+        }
+        Action resume = null;
+        resume = () => {
+            ui.OnDialogBlockComplete -= resume;
+            next();
+        };
+        ui.OnDialogBlockComplete += resume;
+        return true;
     }
 
     /// <summary>
@@ -37,6 +93,10 @@ public class SlotsStateMachine
     {
         if (freeSpins <= 0)
         {
+            if (AutoSpinning)
+            {
+                View.AddTimerEntry(GameLogic.WinDisplayTime, NextAutoSpin);
+            }
             return;
         }
         TransitionTo(null);

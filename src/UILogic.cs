@@ -256,6 +256,8 @@ public class UILogic : MonoBehaviour
         WatchToEarnButton.OnClick += WatchToEarnButton_OnClick;
         RedeemedCreditsDialog.OnClose += RedeemedCreditsDialog_OnClose;
         WatchToEarnDialog.OnClose += WatchToEarnDialog_OnClose;
+        UserManager.Instance.QuestComplete += Instance_QuestComplete;
+        UserManager.Instance.OnRewardLink += Instance_OnRewardLink;
 
         // Starts in Blocked, which hides the backdrop just like Off.
         Modal = ModalMode.Blocked;
@@ -453,6 +455,8 @@ public class UILogic : MonoBehaviour
         if (BoardWinTween != null) {
             BoardWinTween.Kill();
         }
+        UserManager.Instance.QuestComplete -= Instance_QuestComplete;
+        UserManager.Instance.OnRewardLink -= Instance_OnRewardLink;
     }
 
     void BigWin_OnMusicPlayed(float obj) {

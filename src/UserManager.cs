@@ -30,6 +30,7 @@ public class UserManager : MonoBehaviour
 
     public event Action OnFBInitialized;
     public event Action<Achievement> QuestComplete;
+    public event Action<string> OnRewardLink;
 
     private List<IPersistence> addedPersistence = new List<IPersistence>();
     private List<Action> postInitActions = new List<Action>();
@@ -181,6 +182,19 @@ public class UserManager : MonoBehaviour
                     QuestComplete(achievement);
                 }
             }
+        }
+    }
+
+    /// <summary>
+    /// The device hands the app a link it was opened with; "<LINK_SCHEME>://reward/<id>" redeems
+    /// that reward.
+    /// </summary>
+    public void OnOpenURL(string url)
+    {
+        string prefix = PlatformConstants.LINK_SCHEME + "://reward/";
+        if(url.StartsWith(prefix) && OnRewardLink != null)
+        {
+            OnRewardLink(url.Substring(prefix.Length));
         }
     }
 

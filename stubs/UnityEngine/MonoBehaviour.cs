@@ -85,5 +85,9 @@ namespace UnityEngine
         {
             EngineHost.invokes.Add(new EngineHost.Pending { target = this, method = methodName, at = Time.time + time });
         }
+
+        public void CancelInvoke(string methodName) { EngineHost.invokes.RemoveAll(p => p.target == this && p.method == methodName); }
+
+        public bool IsInvoking(string methodName) { return EngineHost.invokes.Exists(p => p.target == this && p.method == methodName); }
     }
 }
