@@ -224,16 +224,57 @@ public class SlotTests
         Assert.Equal(total == 0, Play.Shown("OutOfCreditsDialog"));
     }
 
-    [Fact]
-    public void PickTransitionSetsTheFreeSpins()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void PickTransitionSetsTheFreeSpinsAtTheConfirmAfterThePick(bool confirm)
     {
-        Slot(u => Sticky(u, "S", 1, 0, 1, 2), pick: true);
+        Slot(u => Sticky(u, "S", 1, 0, 1, 2), "A,A,A", pick: true);
+        Assert.False(Play.Shown("TransitionConfirmButton"));
         Play.Click("SpinButton", 2.5f);
+        Play.Click("TransitionConfirmButton");
         Play.Click("OptionButtons1");
         Assert.Equal("4", Play.Text("OptionButtons1"));
-        Play.Run(3.5f);
+        if (confirm) Play.Click("TransitionConfirmButton");
+        else Play.Run(3.5f);
         Assert.False(Play.Shown("TransitionDialog"));
         Assert.Equal("4", Play.Text("SpinButtonText"));
+        Play.Run(3.5f);
+        Assert.Equal("3", Play.Text("SpinButtonText"));
+    }
+
+    [Fact]
+    public void FreeSpinsWaitForTheQuestCompleteDialog()
+    {
+        Slot(u => { u.UpdateResource(new Resource { Name = "Egypt_Freespin_Result", Count = 2500 }); Sticky(u, "S", 1, 0, 1, 2); }, "A,A,A");
+        Play.Click("SpinButton", 2.5f);
+        Play.Click("QuestsButton");
+        Play.Click("CloseButton", 5);
+        Assert.True(Play.Shown("QuestCompleteDialog"));
+        Assert.Equal("2", Play.Text("SpinButtonText"));
+        Play.Click("CollectButton", 1);
+        Assert.Equal("1", Play.Text("SpinButtonText"));
+    }
+
+    // Held a second, the spin button spins on by itself with the auto art until a press or the credits end it.
+    [Fact]
+    public void HoldingSpinAutoSpinsUntilAPressOrOutOfCredits()
+    {
+        Slot(u => { u.Credits = 400; u.Exp = 400; u.CheckLevelUp(false); });
+        Program.Click("SpinButton", true);
+        Play.Run(1.2f);
+        Program.Click("SpinButton", false);
+        Assert.Equal("slotmachine_button_spin_auto", UI.SpinButtonArt.CurrentSpriteName);
+        Play.Run(3.5f);
+        Assert.Equal(200, U.Credits);
+        Play.Click("SpinButton", 5);
+        Assert.Equal(200, U.Credits);
+        Assert.Equal("slotmachine_button_spin", UI.SpinButtonArt.CurrentSpriteName);
+        Program.Click("SpinButton", true);
+        Play.Run(20);
+        Assert.Equal(0, U.Credits);
+        Assert.True(Play.Shown("OutOfCreditsDialog"));
+        Assert.Equal("slotmachine_button_spin", UI.SpinButtonArt.CurrentSpriteName);
     }
 
     [Fact]
@@ -368,7 +409,7 @@ public class SlotTests
         double credits = U.Credits;
         for (int i = 0; i < 2; i++)
         {
-            Play.Find<SlotLoader>().OnOpenURL(url);
+            UserManager.Instance.OnOpenURL(url);
             Play.Run(0.5f);
             Assert.Equal(redeemed && i == 0, Play.Shown("RedeemedCreditsDialog"));
             Play.Click("OkButton");
