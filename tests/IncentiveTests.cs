@@ -30,12 +30,6 @@ public class IncentiveTests
         Play.User.Experiments["Sale40Off1"] = variant;
     }
 
-    // Background tasks (Parse) finish off the main thread; frames run until they have.
-    static void Until(Func<bool> done)
-    {
-        for (int i = 0; i < 100 && !done(); i++) Play.Run(0.1f);
-    }
-
     [Fact]
     public void StartBuildsInstallIncentivesOnceAndOneNoon()
     {
@@ -110,7 +104,7 @@ public class IncentiveTests
         Assert.Equal(new[] { 1, 2, 3 }, Ids);
         DateTime end = start.AddHours(49), target = Play.User.PendingIncentives[1].TargetTime;
         Assert.InRange(target, end, end.AddHours(12));
-        Assert.InRange(Util.ConvertToLocal(target).TimeOfDay.TotalHours, 10, 22);
+        Assert.InRange(Math.Round(Util.ConvertToLocal(target).TimeOfDay.TotalHours, 6), 10, 22); // the shift is reckoned in floating hours
         Assert.Equal("40% off credits!", ELANManager.Scheduled.Single(n => n.Id == 3).Title);
         Assert.Contains("SaleIncentive Target: " + target, M.BuildStateText());
     }
@@ -166,7 +160,7 @@ public class IncentiveTests
         Notif n = new Notif { TargetTime = Now.AddHours(1), ForcedID = 51, TitleAndSub = "Hi" };
         Func<Parse.ParseObject> rec = () => Parse.ParseObject.GetQuery("FBNotification").WhereEqualTo("ForcedID", "51").FirstOrDefaultAsync().Result;
         n.Fire();
-        Until(() => rec() != null);
+        Play.Until(() => rec() != null);
         if (variant == 0)
         {
             Assert.Null(rec());
@@ -175,7 +169,7 @@ public class IncentiveTests
         Assert.Equal(1, rec().Get<int>("Status"));
         Assert.Equal("Hi", rec()["Message"]);
         n.Cancel();
-        Until(() => rec().Get<int>("Status") == 3);
+        Play.Until(() => rec().Get<int>("Status") == 3);
         Assert.Equal(3, rec().Get<int>("Status"));
     }
 

@@ -56,6 +56,16 @@ public static class Play
 
     public static void Run(float seconds) { Program.Run(seconds); }
 
+    /// <summary>Runs frames until done; the cloud answers off the main thread, so real time passes too.</summary>
+    public static void Until(Func<bool> done)
+    {
+        for (int i = 0; i < 100 && !done(); i++)
+        {
+            Run(0.1f);
+            System.Threading.Thread.Sleep(20);
+        }
+    }
+
     public static void Click(string name, float wait = 0.1f)
     {
         Program.Click(name);

@@ -113,14 +113,14 @@ public class PlayerDataTests
         });
         Play.Click("FacebookButton");
         Play.Click("LoginButton");
-        Play.Run(5);
+        Play.Until(() => Play.Shown("GenericTextDialog"));
         Assert.Equal(42500, Play.User.Credits);
         Assert.True(Play.User.IsFBUser);
         Assert.Equal(500, Cloud().Exp);
         Assert.Equal(27000, Cloud().Credits); // a new cloud player, levelled to 2
         Play.User.Exp = 2000;
         UserManager.Instance.Save(true);
-        Play.Run(0.5f);
+        Play.Until(() => Cloud().Exp == 2000);
         Assert.Equal(2000, Cloud().Exp);
     }
 
@@ -147,7 +147,7 @@ public class PlayerDataTests
         p.SaveAsync().Wait();
         double credits = Play.User.Credits;
         Play.Find<LobbyFullLogic>().StartCoroutine(UserManager.Instance.TryFacebookPersistenceSync());
-        Play.Run(2);
+        Play.Until(() => Play.User.Exp == 1300);
         Assert.Equal(1300, Play.User.Exp);
         Assert.Equal(3, Play.User.Level.LevelNum);
         Assert.Equal(credits + 5000, Play.User.Credits);

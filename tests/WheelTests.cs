@@ -187,7 +187,8 @@ public class WheelTests
     public void FacebookLoginAndCloudSaveOutliveTheRunAndTheDevice()
     {
         Lobby(0, u => u.UpdateResource(new Resource { Name = "FBLoginPrompt", Count = 1 }));
-        Play.Click("LoginButton", 4);
+        Play.Click("LoginButton");
+        Play.Until(() => Play.Shown("GenericTextDialog"));
         Assert.Equal(40000 + 2500, Play.User.Credits);
         Assert.True(Play.User.IsFBUser);
         Assert.False(Play.Shown("FacebookButton"));
@@ -206,7 +207,8 @@ public class WheelTests
         Play.Run(0.5f);
         Play.Lobby(() => SavePlayer("Ann"), a + "B");
         Play.Click("FacebookButton");
-        Play.Click("LoginButton", 4);
+        Play.Click("LoginButton");
+        Play.Until(() => Play.Shown("GenericTextDialog"));
         Assert.Equal(1300, Play.User.Exp);
         Assert.Equal(3, Play.User.Level.LevelNum);
         Assert.Equal(40000 + 5000 + 2500, Play.User.Credits);
@@ -238,12 +240,14 @@ public class WheelTests
         Play.Click("GiftButton");
         Assert.Contains("need to be logged into Facebook", Play.Text("GenericTextDialog"));
         Play.Click("ActionButton");
-        Play.Click("LoginButton", 4);
+        Play.Click("LoginButton");
+        Play.Until(() => Play.Shown("GenericTextDialog") && Play.Text("GenericTextDialog").StartsWith("You've"));
         Assert.True(FB.IsLoggedIn);
         string a = Play.Data;
         Play.Lobby(() => SavePlayer("Bob"), a + "C");
         Play.Click("FacebookButton");
-        Play.Click("LoginButton", 4);
+        Play.Click("LoginButton");
+        Play.Until(() => Play.Shown("GenericTextDialog"));
         Play.Click("GiftButton");
         Assert.True(Play.Shown("MFSDialog"));
         Play.Click("Ann");
