@@ -163,7 +163,7 @@ namespace Engine
         /// <summary>
         /// Machines of the bundle config up to the player's level that have no XP get 1 (unlocked).
         /// </summary>
-        public void UnlockMachines()
+        private void UnlockMachines()
         {
             if(LastBundleConfig != null)
             {
