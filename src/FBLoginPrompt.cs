@@ -3,6 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Asks the player to log in with Facebook; Login raises OnLoginFacebook, both buttons close it.
+/// Handlers last for one showing: the close takes them off.
 /// </summary>
 public class FBLoginPrompt : MonoBehaviour
 {
@@ -16,12 +17,18 @@ public class FBLoginPrompt : MonoBehaviour
         LoginButton.OnClick += () =>
         {
             gameObject.SetActive(false);
-            if (OnLoginFacebook != null)
+            Action onLogin = OnLoginFacebook;
+            OnLoginFacebook = null;
+            if (onLogin != null)
             {
-                OnLoginFacebook();
+                onLogin();
             }
         };
-        CloseButton.OnClick += () => gameObject.SetActive(false);
+        CloseButton.OnClick += () =>
+        {
+            gameObject.SetActive(false);
+            OnLoginFacebook = null;
+        };
     }
 
     public void Show()

@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// A message with an OK button, an optional second action and an optional X. A button with a
-/// callback runs it and raises OnAction; OK without one, and X, raise OnClose.
+/// callback runs it and raises OnAction; OK without one, and X, raise OnClose. Handlers last for
+/// one showing: the close takes them off.
 /// </summary>
 public class GenericTextDialog : MonoBehaviour
 {
@@ -46,17 +47,21 @@ public class GenericTextDialog : MonoBehaviour
     private void Finish(Action callback)
     {
         gameObject.SetActive(false);
+        // Taken off before anything runs, so handlers added for a next showing stay.
+        Action onAction = OnAction, onClose = OnClose;
+        OnAction = null;
+        OnClose = null;
         if (callback != null)
         {
             callback();
-            if (OnAction != null)
+            if (onAction != null)
             {
-                OnAction();
+                onAction();
             }
         }
-        else if (OnClose != null)
+        else if (onClose != null)
         {
-            OnClose();
+            onClose();
         }
     }
 }

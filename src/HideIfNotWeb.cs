@@ -4,8 +4,8 @@ public class HideIfNotWeb : MonoBehaviour {
  
 	void Start () {
         
-        // The object is always deactivated on start, whatever the platform.
-        gameObject.SetActive(false);
+        // The object is deactivated on start unless this is a web build.
+        gameObject.SetActive(Application.isWebPlayer);
 	}
  
 	void Update () {

@@ -142,7 +142,7 @@ class IncentiveManager
 	
 	/// <summary>
 	/// Moves every notification incentive earlier by the given span, never to less than 60 seconds
-	/// from now; expiry and cancel range shift by the same amount actually applied.
+	/// from now; expiry (unless never) and cancel range shift by the same amount actually applied.
 	/// </summary>
 	public void AdminShift(TimeSpan time) {
 		foreach(Incentive incentive in User.PendingIncentives) {
@@ -156,7 +156,10 @@ class IncentiveManager
 				// applies; e.g. a target 30 minutes away shifted by 2 hours lands 1 minute away, a
 				// shift of 29 minutes.
 				TimeSpan timediff = newTargetTime - notifIncentive.TargetTime;
-				notifIncentive.ExpireTime += timediff;
+				// An expiry of DateTime.MaxValue is never reached, and stays so.
+				if(notifIncentive.ExpireTime != DateTime.MaxValue) {
+					notifIncentive.ExpireTime += timediff;
+				}
 				notifIncentive.TargetTime = newTargetTime;
 				notifIncentive.Notif.TargetTime = newTargetTime;
 				if(notifIncentive is RetentionIncentive) {

@@ -524,7 +524,7 @@ public class LobbyFullLogic : MonoBehaviour
             tries++;
         }
 
-        if (tries >= 20)
+        if (waiting)
         {
             StatsManager.Instance.LogEvent("ParseLoadUserTimeout", new Dictionary<string, object>(), false);
             this.GenericTextDialog.Show("There was an error synchronizing your progress. Please check your connection or try again later.", null, null);
@@ -620,9 +620,8 @@ public class LobbyFullLogic : MonoBehaviour
         // show while a spin is running.
         if (!this.WheelMachine.CanSpin())
         {
-            // A handler is added on every failed spin attempt, so repeated attempts subscribe
-            // BackToLobbyButton_OnClick more than once.
-            this.OutOfSpinsDialog.OnClicked += this.BackToLobbyButton_OnClick;
+            // Set, not added, so repeated attempts still go back to the lobby once.
+            this.OutOfSpinsDialog.OnClicked = this.BackToLobbyButton_OnClick;
             this.OutOfSpinsDialog.Show();
             return;
         }
@@ -967,7 +966,7 @@ public class LobbyFullLogic : MonoBehaviour
         }
         else
         {
-            // This handler is added on every click while logged out and is never removed.
+            // This handler lasts for this showing: the dialog takes it off when it closes.
             this.GenericTextDialog.OnClose += () => { this.ShowFacebookLoginDialog(); };
             this.GenericTextDialog.Show("You need to be logged into Facebook to send and receive gifts.", null, null);
         }
@@ -975,8 +974,8 @@ public class LobbyFullLogic : MonoBehaviour
 
     private void ShowFacebookLoginDialog()
     {
-        // The handler is added each time the dialog is shown, so after several showings one login
-        // press runs several handlers.
+        // The handler is added each time the dialog is shown; the dialog takes it off when it
+        // closes, so one login press runs it once.
         this.LoginDialog.OnLoginFacebook += () =>
         {
             if (FB.IsLoggedIn)

@@ -124,6 +124,7 @@ public class LobbyPage : MonoBehaviour
             }
             else
             {
+                card.HasCreditBonus = false;
                 card.gameObject.SetActive(false);
             }
             startIndex++;

@@ -459,7 +459,7 @@ public class LobbyWheel : MonoBehaviour
         }
         
         // The time is proportional to the total angle left to travel.
-        float duration = RotationInRadians / (Speed / HalfPI);
+        float duration = (RotationInRadians - targetRotation) / (Speed / HalfPI);
         HOTween.To(this, duration, new TweenParms().Prop("Rotation", targetRotation).Ease(EaseType.EaseOutQuad).OnComplete(delegate(TweenEvent t) {
             State = SpinState.Idle;
             if (IsCreditReward(rewardType) && CreditEmitter != null)

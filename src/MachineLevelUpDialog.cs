@@ -38,11 +38,11 @@ public class MachineLevelUpDialog : MonoBehaviour
 	{
 		gameObject.SetActive(false);
 
-		if (OnClose != null)
-			OnClose();
-
-		// Cleared after firing so a callback from an earlier showing cannot run again; set it
-		// again before each Show.
+		// Cleared before firing so a callback from an earlier showing cannot run again, while one
+		// that the callback sets for the next Show stays; set it again before each Show.
+		Action onClose = OnClose;
 		OnClose = null;
+		if (onClose != null)
+			onClose();
 	}
 }

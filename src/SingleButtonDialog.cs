@@ -26,10 +26,11 @@ public class SingleButtonDialog : MonoBehaviour
             Button.OnClick += ()=>{
                 if(OnClicked != null)
                 {
-                    OnClicked();
-                    // Cleared after invoking, so a later click does nothing until a caller assigns
-                    // a new callback.
+                    // Cleared before invoking, so a later click does nothing until a caller (this
+                    // callback too) assigns a new callback.
+                    Action onClicked = OnClicked;
                     OnClicked = null;
+                    onClicked();
                 }
             };
         }

@@ -133,6 +133,7 @@ public class UILogic : MonoBehaviour
 
     Sequence WinTween;
     Sequence BoardWinTween;
+    Tweener BoardWinCountTween;
     Sequence BigWinTween;
 
     double credits = 0;
@@ -298,11 +299,10 @@ public class UILogic : MonoBehaviour
     }
 
     /// <summary>
-    /// Only ever shows the button while an ad is ready; hiding it also needs an ad to be ready, so
-    /// with no ad the button keeps its last state.
+    /// Only ever shows the button while an ad is ready; hiding it needs no ad.
     /// </summary>
     public void ToggleWatchToEarn(bool visible) {
-        if (AdManager.Instance.HasFullScreenAdReady) {
+        if (!visible || AdManager.Instance.HasFullScreenAdReady) {
             WatchToEarnButton.gameObject.SetActive(visible);
         }
     }
@@ -449,11 +449,20 @@ public class UILogic : MonoBehaviour
     }
 
     /// <summary>
-    /// Only the board sequence is killed here; the credit and win tweens are left to run.
+    /// The board, count-up, credit and win tweens are killed here, so none outlives the HUD.
     /// </summary>
     void OnDestroy() {
         if (BoardWinTween != null) {
             BoardWinTween.Kill();
+        }
+        if (BoardWinCountTween != null) {
+            BoardWinCountTween.Kill();
+        }
+        if (CreditTween != null) {
+            CreditTween.Kill();
+        }
+        if (WinTween != null) {
+            WinTween.Kill();
         }
         UserManager.Instance.QuestComplete -= Instance_QuestComplete;
         UserManager.Instance.OnRewardLink -= Instance_OnRewardLink;
@@ -649,6 +658,9 @@ public class UILogic : MonoBehaviour
             // callback, so a pending win still reaches the win counter before the new one starts.
             BoardWinTween.Complete();
         }
+        if (BoardWinCountTween != null) {
+            BoardWinCountTween.Kill();
+        }
 
         float delay = scrolling ? 0 : .5f;
         // The whole time budget is split into the delay, a 0.2 s pop-in, the hold and a fly-off of
@@ -659,8 +671,9 @@ public class UILogic : MonoBehaviour
         if (scrolling) {
             BoardWin = 0;
             // The count-up tween is not kept in BoardWinTween, so completing or killing the
-            // sequence does not stop it, and it may still be running when the text moves off.
-            HOTween.To(this, displayTime, new TweenParms().Prop("BoardWin", new Holoville.HOTween.Plugins.Core.PlugDouble(value)).Delay(delay));
+            // sequence does not stop it, and it may still be running when the text moves off; the
+            // next board win kills it.
+            BoardWinCountTween = HOTween.To(this, displayTime, new TweenParms().Prop("BoardWin", new Holoville.HOTween.Plugins.Core.PlugDouble(value)).Delay(delay));
         }
         else {
             BoardWin = value;
@@ -817,8 +830,7 @@ public class UILogic : MonoBehaviour
 
     public GenericTextDialog ShowGenericTextDialog(string text, Action actionCallback, Action action2Callback = null, bool showHeader = true, bool playSound = true, bool showXButton = false) {
 
-        // These handlers also build up with each call, so one close later runs Modal = Off once
-        // for every time this method has been called.
+        // These handlers last for this showing: the dialog takes them off when it closes.
         GenericTextDialog.OnClose     += delegate() { Modal = ModalMode.Off; };
         GenericTextDialog.OnAction    += delegate() { Modal = ModalMode.Off; };
         GenericTextDialog.Show(text, actionCallback, action2Callback, showHeader, playSound, showXButton);

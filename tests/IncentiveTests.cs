@@ -131,6 +131,18 @@ public class IncentiveTests
     }
 
     [Fact]
+    public void AdminShiftBringsAPastNeverExpiringNotifToAMinuteAway()
+    {
+        Play.Lobby();
+        DateTime t = Now.AddHours(-1);
+        DailyBonusCollectIncentive d = new DailyBonusCollectIncentive { TargetTime = t, ExpireTime = DateTime.MaxValue, Notif = new Notif { TargetTime = t, ForcedID = 42 } };
+        Pending(d);
+        M.AdminShift(TimeSpan.FromHours(1));
+        Assert.InRange((d.TargetTime - Now).TotalSeconds, 55, 60);
+        Assert.Equal(DateTime.MaxValue, d.ExpireTime);
+    }
+
+    [Fact]
     public void NotifsScheduleOnceAndCancel()
     {
         Play.Lobby();

@@ -174,6 +174,9 @@ public class SlotTests
         Assert.Equal("1,000", Play.Text("LevelUpBonusText"));
         Assert.Equal(before - 100 + 1000, U.Credits);
         Assert.Contains("Machine Level 2!", Play.Screen());
+        UI.MachineLevelUpDialog.OnClose += () => UI.ShowMachineLevelUpDialog("Egypt", 3, 2000, 2000);
+        Play.Click("OkButton");
+        Assert.Equal("3", Play.Text("MachineLevelText"));
         Play.Click("OkButton");
         Assert.Equal(ModalMode.Off, UI.Modal);
     }

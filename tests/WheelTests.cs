@@ -237,12 +237,19 @@ public class WheelTests
     public void GiftsGoFromTheFriendSelectorToTheFriendsInbox()
     {
         Lobby(0);
+        int events = StatsManager.Instance.Events.Count;
         Play.Click("GiftButton");
         Assert.Contains("need to be logged into Facebook", Play.Text("GenericTextDialog"));
+        Play.Click("ActionButton");
+        Play.Click("CloseButton");
+        Play.Click("GiftButton");
         Play.Click("ActionButton");
         Play.Click("LoginButton");
         Play.Until(() => Play.Shown("GenericTextDialog") && Play.Text("GenericTextDialog").StartsWith("You've"));
         Assert.True(FB.IsLoggedIn);
+        Assert.Single(StatsManager.Instance.Events.Skip(events), e => (string)e["Event"] == "FacebookAuthSuccess");
+        Play.Click("ActionButton");
+        Assert.False(Play.Shown("LoginDialog"));
         string a = Play.Data;
         Play.Lobby(() => SavePlayer("Bob"), a + "C");
         Play.Click("FacebookButton");

@@ -5,6 +5,8 @@ namespace UnityEngine
     {
         public static string persistentDataPath { get { System.IO.Directory.CreateDirectory(EngineHost.PersistentDataPath); return EngineHost.PersistentDataPath; } }
         public static int targetFrameRate { get; set; } = -1;
+        // The host is a desktop program, never a web player.
+        public static bool isWebPlayer { get { return false; } }
 
         public static void LoadLevel(string name) { LoadLevelAsync(name); }
 
