@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Application (level loading at the end of the frame, quit, URLs, paths).
+// Stand-in for the Unity engine (UnityEngine): Application (level loading at the end of the frame, quit, URLs, paths, the platform).
 namespace UnityEngine
 {
     public static class Application
