@@ -15,8 +15,8 @@ public class CardTest : MonoBehaviour
 		// 108.
 		if (GUILayout.Button("Flip", new GUILayoutOption[]
 		{
-			GUILayout.Height((float)(Screen.height / 10)),
-			GUILayout.Width((float)(Screen.height / 10))
+			GUILayout.Height(Screen.height / 10),
+			GUILayout.Width(Screen.height / 10)
 		}))
 		{
 			if (this.Card.FaceUp)

@@ -172,7 +172,7 @@ public class LobbyPage : MonoBehaviour
                 parms.Delay(0.1f*rowIndex);
             }
             
-            HOTween.To(card.transform, (float)TransitionSpeedSeconds, parms);
+            HOTween.To(card.transform, TransitionSpeedSeconds, parms);
         }
 	}
 	
@@ -201,7 +201,7 @@ public class LobbyPage : MonoBehaviour
                     onComplete();
                 });
             }
-            HOTween.To(card.transform, (float)TransitionSpeedSeconds, parms);
+            HOTween.To(card.transform, TransitionSpeedSeconds, parms);
         }
 	}
     

@@ -87,14 +87,12 @@ public class ParsePersistence : IPersistence
             }
             else
             {
-                var taskResult = u;
-
                 // ParseUser is assigned later, in a post-init action, so it stays unset until that
                 // action runs.
                 UserManager.Instance.AddPostInitAction(()=>
                 {
                     // Grab the user back
-                    ParseUser = taskResult.Result;
+                    ParseUser = u.Result;
 
                     // Is the json data there?
                     if(!ParseUser.ContainsKey(JsonKey))
