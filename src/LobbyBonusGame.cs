@@ -199,7 +199,7 @@ public class LobbyBonusGame : MonoBehaviour
 		runnerUpBundles = runnerUpBundles.OrderBy( b => UnityEngine.Random.Range( 0, int.MaxValue ) ).ToList();
 		
 		// Sanity check
-		if (wheelBundles.Count + runnerUpBundles.Count + 3 != TotalCards)
+		if (wheelBundles.Count + runnerUpBundles.Count + CardPicksToWin != TotalCards)
 		{
 			throw new InvalidOperationException("Failed to fill the needed number of cards in the match bonus game.");
 		}
